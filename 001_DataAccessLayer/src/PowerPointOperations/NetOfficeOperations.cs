@@ -1,0 +1,223 @@
+using NetOffice.PowerPointApi.Enums;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DataAccessLayer.PowerPointOperations
+{
+    public class NetOfficeOperations : IPowerPoint
+    {
+        private NetOffice.PowerPointApi.Application _application { get; set; }
+        private NetOffice.PowerPointApi.Presentation _presentation { get; set; }
+
+        public ReturnType CreateInstance(string filePath)
+        {
+            _application = new NetOffice.PowerPointApi.Application();
+            _application.DisplayAlerts = NetOffice.PowerPointApi.Enums.PpAlertLevel.ppAlertsNone;
+            _application.AutomationSecurity = NetOffice.OfficeApi.Enums.MsoAutomationSecurity.msoAutomationSecurityForceDisable;
+            try
+            {
+                _presentation = _application.Presentations.Open(filePath, false, false, false);
+                return new ReturnType { _return = ReturnDataType.success };
+            }
+            catch (Exception ex)
+            {
+                string message = "Exception: " + ex.Message + Environment.NewLine + "Özel mesaj: Sunum dosyası açılamadı. Lütfen tekrar deneyiniz";
+                return new ReturnType { _message = message, _return = ReturnDataType.error };
+            }
+
+        }
+        public ReturnType AddSlideToEnd()
+        {
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    var _slideLayout = NetOffice.PowerPointApi.Enums.PpSlideLayout.ppLayoutCustom;
+                    _presentation.Slides.Add(_presentation.Slides.Count + 1, _slideLayout);
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
+        }
+        public ReturnType AddSlideToIndex(int index)
+        {
+            return new ReturnType();
+        }
+        public ReturnType CopySlideToEnd(int fromIndex)
+        {
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.Slides[fromIndex].Copy();
+                    _presentation.Slides.Paste(_presentation.Slides.Count + 1);
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    string message = "Slide kopylanırken bir hata oluştu. Hata mesajı: " + (ex.Message.Contains("See inner ") ? ex.InnerException.Message : ex.Message);
+                    Utilities.Logger.LogError(message, true);
+                    return new ReturnType(message, ReturnDataType.error);
+                }
+            }
+
+            else
+            {
+                Utilities.Logger.LogWarning("Herhangi bir PowerPoint dosyası açılmamışken Slide kopyalanmaya çalışılıyor. İşlem gerçekleştirilemez.", true);
+                return new ReturnType("Application instance is null", ReturnDataType.error);
+            }
+        }
+        public ReturnType CopyLastSlideToEnd()
+        {
+            if (_application != null && _presentation != null)
+            {
+                if (CopySlideToEnd(_presentation.Slides.Count)._return == ReturnDataType.error)
+                    return CopySlideToEnd(_presentation.Slides.Count);
+                else
+                    return new ReturnType();
+            }
+            else
+            {
+                Utilities.Logger.LogWarning("Herhangi bir PowerPoint dosyası açılmamışken Slide kopyalanmaya çalışılıyor. İşlem gerçekleştirilemez.", true);
+                return new ReturnType("Herhangi bir PowerPoint dosyası açılmamışken Slide kopyalanmaya çalışılıyor. İşlem gerçekleştirilemez.", ReturnDataType.error);
+            }
+        }
+        public ReturnType CopySlideToIndex(int fromIndex, int toIndex)
+        {
+            return new ReturnType();
+        }
+        public ReturnType WritePicture(EntryType data)
+        {
+            if (_application != null && _presentation != null)
+            {
+                if (data._dataType == EntryDataType.picture)
+                {
+                    try
+                    {
+                        var shapes = _presentation.Slides[data._slideIndex].Shapes;
+                        var shape = shapes.AddPicture(data._data.ToString(), NetOffice.OfficeApi.Enums.MsoTriState.msoFalse, NetOffice.OfficeApi.Enums.MsoTriState.msoTrue, data._location.X, data._location.Y);
+                        shape.LockAspectRatio = NetOffice.OfficeApi.Enums.MsoTriState.msoFalse;
+                        shape.Width = data._size.Width;
+                        shape.Height = data._size.Height;
+                        shape.Top = data._location.Y;
+                        shape.Left = data._location.X;
+
+                        return new ReturnType();
+                    }
+                    catch (Exception ex)
+                    {
+                        return new ReturnType(ex.Message, ReturnDataType.error);
+                    }
+                }
+
+                else
+                    return new ReturnType("DataType is not Picture", ReturnDataType.error);
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
+        }
+        public ReturnType WritePictures(List<EntryType> data)
+        {
+            return new ReturnType();
+        }
+        public ReturnType WriteData(EntryType data)
+        {
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    if (data._dataType == EntryDataType.text)
+                    {
+                        var shapes = _presentation.Slides[data._slideIndex].Shapes;
+                        var shape = shapes.AddTextbox(NetOffice.OfficeApi.Enums.MsoTextOrientation.msoTextOrientationHorizontal, data._location.X, data._location.Y, data._size.Width, data._size.Height);
+                        shape.TextFrame.TextRange.Text = data._data.ToString();
+                        shape.TextFrame.TextRange.Font.Name = data._font.FontFamily.Name;
+                        shape.TextFrame.TextRange.Font.Size = data._font.Size;
+                    }
+
+                    else if (data._dataType == EntryDataType.picture)
+                        WritePicture(data);
+
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
+        }
+        public ReturnType WriteDataSerial(List<EntryType> data)
+        {
+            return new ReturnType();
+        }
+        public ReturnType RemoveSlideShapes(int slideIndex)
+        {
+            return new ReturnType();
+        }
+        public ReturnType SaveAndClose()
+        {
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.Save();
+                    _presentation = null;
+                    _application.Quit();
+                    _application = null;
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
+        }
+        public ReturnType Save()
+        {
+            return new ReturnType();
+        }
+        public ReturnType SaveAs(string path)
+        {
+            return new ReturnType();
+        }
+        public ReturnType SaveAsAndClose(string path)
+        {
+            return new ReturnType();
+        }
+        public ReturnType Close()
+        {
+            return new ReturnType();
+        }
+        public ReturnType Close(bool isSave)
+        {
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.Save();
+                    _presentation = null;
+                    _application.Quit();
+                    _application = null;
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
+        }
+    }
+}

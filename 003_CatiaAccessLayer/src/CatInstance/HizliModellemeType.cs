@@ -1,0 +1,9 @@
+namespace CatiaAccessLayer.CatInstance
+{
+    public enum HizliModellemeType
+    {
+        CatPowerCopy,
+        CatMacro,
+        WinExecutable
+    }
+}
