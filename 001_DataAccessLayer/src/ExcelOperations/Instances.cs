@@ -4,6 +4,9 @@ namespace DataAccessLayer.ExcelOperations
 {
     public static class Instances
     {
-        public static List<IExcel> _excelInstances { get; set; }
+        /// <summary>
+        /// The same list as DataAccessLayer.Instances._excelInstances, which closes them all.
+        /// </summary>
+        public static List<IExcel> _excelInstances { get => DataAccessLayer.Instances._excelInstances; set => DataAccessLayer.Instances._excelInstances = value; }
     }
 }

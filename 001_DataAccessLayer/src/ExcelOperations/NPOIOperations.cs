@@ -635,6 +635,45 @@ namespace DataAccessLayer.ExcelOperations
 			}
 		}
 
+		/// <summary>
+		/// Scales the picture to fit rowSize x columnSize cells, keeping its aspect ratio, and
+		/// anchors it at row, column. Returns the picture, or null when there is no workbook.
+		/// </summary>
+		public object AddImage(string sheetName, string imagePath, int row, int column, int rowSize, int columnSize)
+		{
+			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			if (workbook == null) return null;
+
+			ISheet sheet = workbook.GetSheet(sheetName);
+			int width = 0;
+			int height = 0;
+			for (int i = column; i < column + columnSize; i++)
+				width += (int)sheet.GetColumnWidthInPixels(i);
+			for (int i = row; i < row + rowSize; i++)
+			{
+				IRow dr = sheet.GetRow(i);
+				height += (int)((dr != null ? dr.HeightInPoints : sheet.DefaultRowHeightInPoints) * 96 / 72);
+			}
+
+			byte[] bytes;
+			using (System.Drawing.Image image = System.Drawing.Image.FromFile(imagePath))
+			using (System.Drawing.Image resized = ResizeImage(image, new Size(width, height)))
+			using (MemoryStream stream = new MemoryStream())
+			{
+				resized.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+				bytes = stream.ToArray();
+			}
+
+			int pictureIndex = workbook.AddPicture(bytes, PictureType.PNG);
+			IDrawing drawing = sheet.CreateDrawingPatriarch();
+			IClientAnchor anchor = workbook.GetCreationHelper().CreateClientAnchor();
+			anchor.Row1 = row;
+			anchor.Col1 = column;
+			IPicture picture = drawing.CreatePicture(anchor, pictureIndex);
+			picture.Resize();
+			return picture;
+		}
+
 		private static System.Drawing.Image ResizeImage(System.Drawing.Image imgToResize, Size size)
 		{
 			int sourceWidth = imgToResize.Width;

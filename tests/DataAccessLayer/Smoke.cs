@@ -1,0 +1,5 @@
+using Xunit;
+namespace Tests.DataAccessLayer
+{
+    public class Smoke { [Fact] public void Runs() { Assert.Equal("cgiosu", Utilities.TextOperations.ConvertLetters("çğıöşü")); } }
+}
