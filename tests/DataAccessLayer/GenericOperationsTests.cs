@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using DataAccessLayer.DBOperations;
+using Xunit;
+
+namespace Tests.DataAccessLayer
+{
+    public class GenericOperationsTests
+    {
+        private static GenericOperations NewDatabase()
+        {
+            return new GenericOperations(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".db"));
+        }
+
+        [Fact]
+        public void TableLifecycleOnSqliteFile()
+        {
+            var db = NewDatabase();
+            Assert.True(db.CreateTable("Parts", new[] { "Name", "Size" }));
+            Assert.True(db.AddRow("Parts", new[] { "Name", "Size" }, new object[] { "Civata", "8" }));
+            Assert.True(db.AddRow("Parts", new[] { "Name", "Size" }, new object[] { "Somun", "5" }));
+            string result = string.Empty;
+            Assert.True(db.AddRow("Parts", new[] { "Name", "Size" }, new object[] { "@name", "12" }, ref result,
+                new Dictionary<string, object> { { "name", "O'Ring" } }));
+            Assert.Equal("1", result);
+
+            Assert.Equal(3, db.GetTableWithQuery("SELECT * FROM Parts").Rows.Count);
+            Assert.Equal(new List<string> { "Name", "Size" }, db.GetTableColumns("Parts"));
+
+            var filtered = db.GetTable("Parts", new[] { "Name" }, new[] { "Size > '4'" }, new[] { "Name" });
+            Assert.Single(filtered.Columns);
+            Assert.Equal(new[] { "Civata", "Somun" }, filtered.Rows.Cast<DataRow>().Select(r => (string)r[0]).ToArray());
+            // Column values become the columns of the returned table.
+            Assert.Equal(new[] { "Civata", "Somun", "O'Ring" }, db.GetColumnAsTable("Parts", "Name")
+                .Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray());
+            Assert.Equal(2, db.GetColumnAsTable("Parts", "Name", new[] { "Size < '6'" }, new string[0]).Columns.Count);
+
+            db.AddRow("Parts", new[] { "Name", "Size" }, new object[] { "Civata", "8" });
+            Assert.Equal(3, db.GetTableDistinct("Parts", "Name", null, new[] { "Name" }).Rows.Count);
+            Assert.Equal(new[] { "Civata", "Civata" }, db.GetColumnAsArrayList("Parts", "Name", new[] { "Size = '8'" }));
+            Assert.Equal(new[] { "Civata", "Somun", "O'Ring", "Civata" }, db.GetFirstColumnAsArrayList("Parts"));
+            Assert.Equal(new[] { "5" }, db.GetTableWithQueryAsArray("SELECT Size FROM Parts WHERE Name = 'Somun'"));
+
+            db.RunExecute("DELETE FROM Parts WHERE Name = 'Civata'");
+            Assert.Equal(2, db.GetTable("Parts").Rows.Count);
+            Assert.True(db.DropTable("Parts"));
+            Assert.Null(db.GetTable("Parts"));
+        }
+
+        [Fact]
+        public void BadSqlGivesNullAndFailedRow()
+        {
+            var db = NewDatabase();
+            Assert.Null(db.GetTableWithQuery("SELEC nothing"));
+            Assert.Empty(db.GetTableWithQueryAsArray("SELECT * FROM Missing"));
+            string result = string.Empty;
+            Assert.False(db.AddRow("Missing", new[] { "A" }, new object[] { "1" }, ref result, null));
+            Assert.Contains("Missing", result);
+            Assert.False(db.AddRow("Missing", new[] { "A", "B" }, new object[] { "1" }));
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using System.Drawing;
+using System.IO;
+using DataAccessLayer.ExcelOperations;
+using NPOI.SS.UserModel;
+using Xunit;
+using CellType = DataAccessLayer.ExcelOperations.CellType;
+
+namespace Tests.DataAccessLayer
+{
+    public class NPOIOperationsTests
+    {
+        internal static string TempFile(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+        }
+
+        internal static string MakePicture()
+        {
+            string path = TempFile(".png");
+            using (var bitmap = new Bitmap(40, 20))
+                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+            return path;
+        }
+
+        private static IWorkbook ReadBack(string path)
+        {
+            using (var stream = File.OpenRead(path))
+                return WorkbookFactory.Create(stream);
+        }
+
+        [Theory]
+        [InlineData(".xls")]
+        [InlineData(".xlsx")]
+        public void NewWorkbookIsWrittenAndReadBack(string extension)
+        {
+            var excel = new NPOIOperations();
+            Assert.Equal(ReturnDataType.success, excel.CreateNewInstance(TempFile(extension))._return);
+            excel.CreateSheet("Liste", null);
+            Assert.Equal(ReturnDataType.success, excel.WriteCellData("Liste", new CellType(CellDataType.text, 0, 0, "A1", "Parça")) ._return);
+            excel.WriteCellData("Liste", new CellType(CellDataType.number, 0, 1, "B1", 4.5));
+            excel.WriteCellData("Liste", new CellType(CellDataType.list, 1, 0, "A2", new[] { "CD", "CM" }));
+            excel.SetCellColor("Liste", 2, 0, Color.Red);
+            excel.SetCellAlignment("Liste", 2, 1, (int)HorizontalAlignment.Right, (int)VerticalAlignment.Top);
+            excel.AddMergedRegion("Liste", 3, 3, 0, 2);
+            excel.SetRowHeight("Liste", 0, 600);
+            Assert.Equal(600, excel.GetRowHeight("Liste", 0));
+            excel.CloneRowStyleFrom("Liste", 2, 5);
+            excel.AddHyperlink("Liste", @"C:\Belgeler\a b.pdf", 4, 0);
+            Assert.NotNull(excel.AddImage("Liste", MakePicture(), 6, 1, 2, 2));
+            string saved = TempFile(extension);
+            Assert.Equal(ReturnDataType.success, excel.SaveAs(saved)._return);
+            excel.Exit();
+
+            ISheet sheet = ReadBack(saved).GetSheet("Liste");
+            Assert.Equal("Parça", sheet.GetRow(0).GetCell(0).StringCellValue);
+            Assert.Equal(4.5, sheet.GetRow(0).GetCell(1).NumericCellValue);
+            Assert.Equal("CD", sheet.GetRow(1).GetCell(0).StringCellValue);
+            Assert.Single(sheet.GetDataValidations());
+            Assert.Equal(FillPattern.SolidForeground, sheet.GetRow(2).GetCell(0).CellStyle.FillPattern);
+            Assert.Equal(HorizontalAlignment.Right, sheet.GetRow(2).GetCell(1).CellStyle.Alignment);
+            Assert.Equal("A4:C4", sheet.GetMergedRegion(0).FormatAsString());
+            Assert.Equal(600, sheet.GetRow(0).Height);
+            Assert.Equal(FillPattern.SolidForeground, sheet.GetRow(5).GetCell(0).CellStyle.FillPattern);
+            Assert.Equal("C%3A%2FBelgeler%2Fa%2520b.pdf", sheet.GetRow(4).GetCell(0).Hyperlink.Address);
+            Assert.Single(sheet.Workbook.GetAllPictures());
+        }
+
+        [Fact]
+        public void ExistingFileIsEditedIntoANewFile()
+        {
+            string source = TempFile(".xlsx");
+            var original = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            original.CreateSheet("Veri").CreateRow(0).CreateCell(0).SetCellValue("eski");
+            using (var stream = File.Create(source)) original.Write(stream);
+
+            var excel = new NPOIOperations();
+            Assert.Equal(ReturnDataType.success, excel.CreateInstance(source)._return);
+            excel.WriteCellData("Veri", new CellType(CellDataType.text, 0, 1, "B1", "yeni"));
+            string saved = TempFile(".xlsx");
+            excel.SaveAs(saved);
+            excel.Exit();
+
+            IRow row = ReadBack(saved).GetSheet("Veri").GetRow(0);
+            Assert.Equal("eski", row.GetCell(0).StringCellValue);
+            Assert.Equal("yeni", row.GetCell(1).StringCellValue);
+        }
+
+        [Fact]
+        public void ErrorsComeBackAsErrorResults()
+        {
+            Assert.Equal(ReturnDataType.error, new NPOIOperations().CreateInstance(TempFile(".xls"))._return);
+
+            var excel = new NPOIOperations();
+            excel.CreateNewInstance(TempFile(".xls"));
+            excel.CreateSheet("Liste", null);
+            var unknownSheet = excel.WriteCellData("Yok", new CellType(CellDataType.text, 0, 0, "A1", "x"));
+            Assert.Equal(ReturnDataType.error, unknownSheet._return);
+            Assert.Contains("Sayfa:Yok", unknownSheet._message);
+            // An int boxed under number fails the cast to double.
+            Assert.Equal(ReturnDataType.error, excel.WriteCellData("Liste", new CellType(CellDataType.number, 0, 0, "A1", 3))._return);
+            excel.Exit();
+        }
+    }
+}
