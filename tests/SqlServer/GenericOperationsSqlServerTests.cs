@@ -1,0 +1,74 @@
+using System;
+using System.Data;
+using DataAccessLayer.DBOperations;
+using Xunit;
+
+namespace Tests.SqlServer
+{
+    public class GenericOperationsSqlServerTests
+    {
+        // DataLayer shares one SQL Server connection in the process, so one stand-in serves every test
+        private static readonly Lazy<int> Port = new Lazy<int>(() =>
+        {
+            global::SqlServer.TdsEndpoint endpoint = new global::SqlServer.TdsEndpoint(0, null);
+            endpoint.Start();
+            return endpoint.Port;
+        });
+
+        private static GenericOperations Connect()
+        {
+            return new GenericOperations("127.0.0.1," + Port.Value, "AKTAP", "aktap", "gizli");
+        }
+
+        [Fact]
+        public void TableIsCreatedFilledQueriedAndDropped()
+        {
+            GenericOperations operations = Connect();
+            Assert.True(operations.CreateTable("Parts", new[] { "No", "Name" }));
+            Assert.True(operations.AddRow("Parts", new[] { "No", "Name" }, new object[] { "1", "Civata" }));
+            Assert.True(operations.AddRow("Parts", new[] { "No", "Name" }, new object[] { "2", "Somun'lu" }));
+
+            DataTable table = operations.GetTable("Parts");
+            Assert.Equal(new[] { "No", "Name" }, operations.GetTableColumns("Parts"));
+            Assert.Equal(2, table.Rows.Count);
+            Assert.Equal("Somun'lu", table.Rows[1]["Name"]);
+            Assert.Equal(new[] { "Civata" }, operations.GetColumnAsArrayList("Parts", "Name", new[] { "No = '1'" }));
+
+            Assert.True(operations.DropTable("Parts"));
+            Assert.Null(operations.GetTable("Parts"));
+        }
+
+        [Fact]
+        public void BulkCopyWritesDataTable()
+        {
+            GenericOperations operations = Connect();
+            operations.CreateTable("Bulk", new[] { "Code", "Note" });
+            DataTable source = new DataTable();
+            source.Columns.Add("Code");
+            source.Columns.Add("Note");
+            for (int i = 0; i < 500; i++)
+                source.Rows.Add("K" + i, i % 2 == 0 ? null : new string('x', i * 20));
+
+            Assert.True(operations.BulkCopy("Bulk", source));
+
+            DataTable table = operations.GetTableWithQuery("SELECT * FROM Bulk ORDER BY rowid");
+            Assert.Equal(500, table.Rows.Count);
+            Assert.Equal("K499", table.Rows[499]["Code"]);
+            Assert.Equal(DBNull.Value, table.Rows[0]["Note"]);
+            Assert.Equal(new string('x', 9980), table.Rows[499]["Note"]);
+            operations.DropTable("Bulk");
+        }
+
+        [Fact]
+        public void MissingTableGivesNullAndBulkCopyFalse()
+        {
+            GenericOperations operations = Connect();
+            DataTable source = new DataTable();
+            source.Columns.Add("Code");
+            source.Rows.Add("K1");
+
+            Assert.Null(operations.GetTable("Missing"));
+            Assert.False(operations.BulkCopy("Missing", source));
+        }
+    }
+}
