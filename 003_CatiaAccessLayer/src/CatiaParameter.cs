@@ -192,7 +192,7 @@ namespace CatiaAccessLayer
             return false;
         }
 
-        public static bool AddParameterWithCheck(AnyObject target, string parameterName, Object value, bool asProperty)
+        public static bool AddParameterWithCheck(AnyObject target, string parameterName, Object value, bool asProperty = false)
         {
             Logger.LogInfo("Parametrenin varlığı kontrol ediliyor. Parametre Adı: " + parameterName, true);
             Parameter hasParam = null;
@@ -256,7 +256,7 @@ namespace CatiaAccessLayer
             catch { }
         }
 
-        public static bool AddParametersWithCheck(AnyObject target, List<ParameterType> parameterTypes, bool isContinueOnFail)
+        public static bool AddParametersWithCheck(AnyObject target, List<ParameterType> parameterTypes, bool isContinueOnFail = false)
         {
             Logger.LogInfo(target.Name + " parça/montajına parametreler atanıyor", true);
             var parameters = CatiaParameter.GetParametersObject(target);
@@ -361,7 +361,7 @@ namespace CatiaAccessLayer
             }
             return false;
         }
-        public static string GetParameterValue(AnyObject target, string parameterName, bool asProperty)
+        public static string GetParameterValue(AnyObject target, string parameterName, bool asProperty = false)
         {
             if (parameterName.Length == 0)
             {

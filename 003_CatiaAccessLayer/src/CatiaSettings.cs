@@ -13,7 +13,8 @@ namespace CatiaAccessLayer
         {
             CATDrwDraftingSettingCtrl = 0,
             CATLieKnowledgeSheetSettingCtrl = 1,
-            CATMmuPartInfrastructureSettingCtrl = 2
+            CATMmuPartInfrastructureSettingCtrl = 2,
+            DrawingImportSettingCtrl = 3
         }
     }
 }

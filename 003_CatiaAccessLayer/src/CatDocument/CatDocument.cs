@@ -414,7 +414,7 @@ namespace CatiaAccessLayer.CatDocument
         /// </summary>
         /// <param name="filePath">Açılacak dosyanın yolu</param>
         /// <param name="keepLink">Linkler taşınsın mı</param>
-        public static Document OpenNewDocument(string filePath, bool keepLink)
+        public static Document OpenNewDocument(string filePath, bool keepLink = true)
         {
             Application app = CatInstanceApp.GetApplicationObject();
             if (app == null)
@@ -908,6 +908,43 @@ namespace CatiaAccessLayer.CatDocument
             }
             RenameNode(document.Product.ReferenceProduct, prefix, 1, 1);
             return true;
+        }
+
+        /// <summary>
+        /// Product'ın Part Number'ını prefix, seviye ve sıra ile verir. Alt elemanlar bir alt seviyede, sıralarıyla isimlendirilir
+        /// </summary>
+        private static void RenameNode(Product product, string prefix, int level, int order)
+        {
+            product.PartNumber = prefix + "_" + level + "_" + order;
+            for (int i = 1; i <= product.Products.Count; i++)
+            {
+                object indexer = i;
+                RenameNode(product.Products.Item(ref indexer), prefix, level + 1, i);
+            }
+        }
+
+        /// <summary>
+        /// Part veya Product dökümanının Part Number'ını değiştirir
+        /// </summary>
+        public static bool SetDocumentPartNumber(Document document, string partNumber)
+        {
+            Product product = document is PartDocument ? ((PartDocument)document).Product : (document as ProductDocument)?.Product;
+            if (product == null)
+            {
+                Logger.LogWarning("Part Number atanacak Part veya Product dökümanı bulunamadı", true);
+                return false;
+            }
+
+            try
+            {
+                product.PartNumber = partNumber;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError("Part Number atanırken bir hata oluştu. Hata Mesajı: " + ex.Message, true);
+                return false;
+            }
         }
 
         #endregion

@@ -97,7 +97,17 @@ namespace CatiaAccessLayer.CatInstance
             Logger.LogInfo("CATIA aranıyor");
 
             IRunningObjectTable rot;
-            if (GetRunningObjectTable(0, out rot) == 0)
+            int result;
+            try
+            {
+                result = GetRunningObjectTable(0, out rot);
+            }
+            catch (DllNotFoundException) // ole32 yok (Windows dışı): CATIA ProgId ile aranıyor
+            {
+                return GetApplicationUsingMarshal();
+            }
+
+            if (result == 0)
             {
                 IEnumMoniker monikerEnumerator;
                 rot.EnumRunning(out monikerEnumerator);

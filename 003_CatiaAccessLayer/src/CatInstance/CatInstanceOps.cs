@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 using INFITF;
 using MECMOD;
+using ProductStructureTypeLib;
 
 using CatiaAccessLayerVB;
 using CatiaAccessLayer.CatDocument;
-using CatiaAccessLayer.CatProperties;
 
 using Utilities;
 using System.Windows.Forms;
@@ -131,6 +132,11 @@ namespace CatiaAccessLayer.CatInstance
 
             Logger.LogWarning("Macro çalıştırılırken bir hata oluştu. Hata Mesajı: " + result);
             return false;
+        }
+
+        public static bool RunNamingScript(string scriptPath, Product product, string partNumber, string instanceName)
+        {
+            return ExecuteScript(Path.GetDirectoryName(scriptPath), Path.GetFileName(scriptPath), "CATMain", new object[] { product, partNumber, instanceName });
         }
 
         public static string GetWorkBenchID

@@ -4,6 +4,7 @@ namespace CatiaAccessLayer.CatInstance
     {
         CatPowerCopy,
         CatMacro,
-        WinExecutable
+        WinExecutable,
+        PartDesign
     }
 }
