@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CatiaAccessLayer.CatInstance;
-using CatiaAccessLayer.CatiaParameter;
+using static CatiaAccessLayer.CatiaParameter;
 using DataAccessLayer;
 using Newtonsoft.Json;
 using Utilities;
@@ -134,7 +134,7 @@ namespace HizliModelleme.Helpers
                     pnlRight.Controls.Add(lbl);
                 }
             }
-            else if (parameterType.ParamType == ParameterEnum.Int)
+            else if (parameterType.ParamType == ParameterEnum.Numeric)
             {
                 var nud = new NumericUpDown();
                 nud.Name = pnlRight.Name.Replace("pnl", "nud");
@@ -172,7 +172,7 @@ namespace HizliModelleme.Helpers
                 pnlRight.Controls.Add(tbx);
                 parameterType.MappedControl = tbx;
             }
-            else if (parameterType.ParamType == ParameterEnum.Bool)
+            else if (parameterType.ParamType == ParameterEnum.Boolean)
             {
                 var cmb = new ComboBox();
                 cmb.Name = pnlRight.Name.Replace("pnl", "cmb");
