@@ -166,13 +166,13 @@ namespace DataAccessLayer.ExcelOperations
                 
 
             string sheetName = "Sayfa1";
-            oper.CreateSheet(sheetName);
+            oper.CreateSheet(sheetName, new DataTable());
 
             oper.WriteSheetData(sheetName, cellTypes);
 
             for (int i = 0; i < columnCount; i++)
             {
-                oper.AutoResizeColumn(sheetName, i);
+                oper.AutoResizeColumn(sheetName, i + 1);
             }
 
             if (oper.SaveAs(excelTargetPath)._return == ReturnDataType.error || oper.Exit()._return == ReturnDataType.error)

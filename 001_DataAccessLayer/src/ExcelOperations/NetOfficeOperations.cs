@@ -164,7 +164,7 @@ namespace DataAccessLayer.ExcelOperations
 
         public List<DataTable> ReadFirstNSheets(int number)
         {
-            return ReadRangeOfSheets(0, number);
+            return ReadRangeOfSheets(1, number);
         }
 
         public List<DataTable> ReadRangeOfSheets(int startingIndex,int lastIndex)
@@ -829,7 +829,7 @@ namespace DataAccessLayer.ExcelOperations
                         ct._columnIndex = columnMappings[i];
                         ct._rowIndex = firstRowIndex;
                         ct._columnCount = 1;
-                        ct._rowCount = workSheet.UsedRange.Rows.Count - firstRowIndex;
+                        ct._rowCount = workSheet.UsedRange.Rows.Count - firstRowIndex + 1;
                         object[,] objects = ((object[,]) GetRange(workSheet,ct).Value2);
                         int rowIndex = 0;
                         foreach (object obj in objects)

@@ -1,0 +1,85 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using DataAccessLayer.PowerPointOperations;
+using DocumentFormat.OpenXml.Packaging;
+using Xunit;
+using A = DocumentFormat.OpenXml.Drawing;
+using P = DocumentFormat.OpenXml.Presentation;
+
+namespace Tests.NetOffice
+{
+    public class PowerPointTests : IDisposable
+    {
+        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "netoffice-" + Guid.NewGuid())).FullName;
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        // One master, one layout and one empty slide.
+        private string MakePresentation()
+        {
+            string path = Path.Combine(_dir, "sunum.pptx");
+            using (var document = PresentationDocument.Create(path, DocumentFormat.OpenXml.PresentationDocumentType.Presentation))
+            {
+                PresentationPart presentation = document.AddPresentationPart();
+                var master = presentation.AddNewPart<SlideMasterPart>();
+                var layout = master.AddNewPart<SlideLayoutPart>();
+                layout.SlideLayout = new P.SlideLayout(new P.CommonSlideData(new P.ShapeTree()));
+                layout.AddPart(master);
+                master.SlideMaster = new P.SlideMaster(new P.CommonSlideData(new P.ShapeTree()), new P.ColorMap(),
+                    new P.SlideLayoutIdList(new P.SlideLayoutId { Id = 2147483649U, RelationshipId = master.GetIdOfPart(layout) }));
+                var slide = presentation.AddNewPart<SlidePart>();
+                slide.Slide = new P.Slide(new P.CommonSlideData(new P.ShapeTree()));
+                slide.AddPart(layout);
+                presentation.Presentation = new P.Presentation(
+                    new P.SlideMasterIdList(new P.SlideMasterId { Id = 2147483648U, RelationshipId = presentation.GetIdOfPart(master) }),
+                    new P.SlideIdList(new P.SlideId { Id = 256U, RelationshipId = presentation.GetIdOfPart(slide) }),
+                    new P.SlideSize { Cx = 9144000, Cy = 6858000 }, new P.NotesSize { Cx = 6858000, Cy = 9144000 });
+            }
+
+            return path;
+        }
+
+        [Fact]
+        public void AddsCopiesWritesAndSavesSlides()
+        {
+            string path = MakePresentation();
+            var font = new Font("Arial", 18);
+            var ops = new NetOfficeOperations();
+            Assert.Equal(ReturnDataType.success, ops.CreateInstance(path)._return);
+
+            Assert.Equal(ReturnDataType.success, ops.AddSlideToEnd()._return);
+            Assert.Equal(ReturnDataType.success, ops.WriteData(new EntryType { _slideIndex = 1, _dataType = EntryDataType.text, _data = "Merhaba", _location = new Point(10, 20), _size = new Size(200, 50), _font = font })._return);
+            Assert.Equal(ReturnDataType.success, ops.WriteData(new EntryType { _slideIndex = 1, _dataType = EntryDataType.picture, _data = ExcelTests.MakePng(_dir, "p.png"), _location = new Point(30, 40), _size = new Size(100, 60) })._return);
+            Assert.Equal(ReturnDataType.success, ops.CopySlideToEnd(1)._return);
+            Assert.Equal(ReturnDataType.success, ops.CopyLastSlideToEnd()._return);
+            Assert.Equal(ReturnDataType.success, ops.SaveAndClose()._return);
+
+            using (var document = PresentationDocument.Open(path, false))
+            {
+                PresentationPart presentation = document.PresentationPart;
+                var slides = presentation.Presentation.SlideIdList.Elements<P.SlideId>().Select(id => (SlidePart)presentation.GetPartById(id.RelationshipId)).ToList();
+                Assert.Equal(4, slides.Count);
+                Assert.Equal(new[] { "Merhaba", "", "Merhaba", "Merhaba" }, slides.Select(s => s.Slide.InnerText));
+                Assert.Equal(new[] { 1, 0, 1, 1 }, slides.Select(s => s.ImageParts.Count()));
+                A.RunProperties run = slides[3].Slide.Descendants<A.RunProperties>().Single();
+                Assert.Equal(1800, run.FontSize.Value);
+                Assert.Equal(font.FontFamily.Name, run.GetFirstChild<A.LatinFont>().Typeface.Value);
+                A.Transform2D picture = slides[2].Slide.Descendants<P.Picture>().Single().ShapeProperties.Transform2D;
+                Assert.Equal(new[] { 30 * 12700L, 40 * 12700L, 100 * 12700L, 60 * 12700L }, new[] { picture.Offset.X.Value, picture.Offset.Y.Value, picture.Extents.Cx.Value, picture.Extents.Cy.Value });
+            }
+        }
+
+        [Fact]
+        public void RefusesMissingFileAndNoPresentation()
+        {
+            var ops = new NetOfficeOperations();
+            Assert.Equal(ReturnDataType.error, ops.CreateInstance(Path.Combine(_dir, "yok.pptx"))._return);
+            Assert.Equal(ReturnDataType.error, ops.AddSlideToEnd()._return);
+            Assert.Equal(ReturnDataType.error, ops.CopyLastSlideToEnd()._return);
+            Assert.Equal(ReturnDataType.error, ops.WriteData(new EntryType())._return);
+            Assert.Equal(ReturnDataType.error, ops.SaveAndClose()._return);
+        }
+    }
+}
