@@ -177,9 +177,20 @@ namespace NetOffice.ExcelApi
             }
         }
 
+        /// <summary>A new sheet before the active one, made active.</summary>
         public Worksheet Add()
         {
-            return new Worksheet(_workbook._book.CreateSheet());
+            IWorkbook book = _workbook._book;
+            int active = book.ActiveSheetIndex;
+            ISheet sheet = book.CreateSheet();
+            book.SetSheetOrder(sheet.SheetName, active);
+            book.SetActiveSheet(active);
+            for (int i = 0; i < Count; i++)
+            {
+                book.GetSheetAt(i).IsSelected = i == active;
+            }
+
+            return new Worksheet(sheet);
         }
 
         public IEnumerator<Worksheet> GetEnumerator()

@@ -136,9 +136,9 @@ namespace Tests.NetOffice
             Assert.Equal(ReturnDataType.success, ops.CreateSheet("Yeni", table)._return);
             Assert.Equal(ReturnDataType.error, ops.CreateSheet("Yeni", table)._return);
             Assert.Equal("Y", ops.GetCellValue("Yeni", 1, 2));
-            Assert.Equal(ReturnDataType.success, ops.RenameSheet(2, "Kodlar")._return);
-            Assert.Equal(ReturnDataType.success, ops.CopySheetFrom(1, "Kopya")._return);
-            Assert.Equal(new[] { "Veri", "Kodlar", "Yeni", "Kopya" }, ops.GetSheetNames());
+            Assert.Equal(ReturnDataType.success, ops.RenameSheet(3, "Kodlar")._return);
+            Assert.Equal(ReturnDataType.success, ops.CopySheetFrom(2, "Kopya")._return);
+            Assert.Equal(new[] { "Yeni", "Veri", "Kodlar", "Kopya" }, ops.GetSheetNames());
             Assert.Equal("Somun", ops.GetCellValue("Kopya", 3, 1));
             ops.Exit();
         }
@@ -237,7 +237,7 @@ namespace Tests.NetOffice
             ExcelExtended.ExportDataGridView(grid);
 
             var ops = Open(target);
-            DataTable table = ops.ReadSheet("Sayfa1");
+            DataTable table = ops.ReadFirstSheet();
             Assert.Equal(new[] { "Ad", "Adet" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new[] { "Vida,4", "Pul,2" }, table.Rows.Cast<DataRow>().Select(r => r[0] + "," + r[1]));
             ops.Exit();
