@@ -6,7 +6,7 @@ using DataAccessLayer.ExcelOperations;
 using DataAccessLayer.IO;
 using Xunit;
 
-namespace Tests.DataAccessLayer
+namespace Tests.DataAccess
 {
     public class HelpersTests
     {
