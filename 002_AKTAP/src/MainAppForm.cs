@@ -9,7 +9,6 @@ using AKTAP.Windows;
 using AktapLicenseManager.Helpers.Licensing;
 using System;
 using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
 
 namespace AKTAP
