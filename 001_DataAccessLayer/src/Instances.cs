@@ -14,17 +14,18 @@ namespace DataAccessLayer
 		public static Action _workBookCloseAction=null;
 
 		/// <summary>
-		/// Calls Exit on each registered instance in list order but leaves the list unchanged, so
-		/// the objects stay registered. An exception from one Exit stops the loop before the rest
-		/// are reached.
+		/// Calls Exit on each registered instance in list order. The loop runs over a copy, so an
+		/// Exit that unregisters its own instance skips none of the rest. An exception from one
+		/// Exit stops the loop before the rest are reached.
 		/// </summary>
 		public static void WorkbookCloseVoidLoadApi()
 		{
 			if (_excelInstances == null) return;
 
-			for (int i = 0; i < _excelInstances.Count; i++)
+			IExcel[] instances = _excelInstances.ToArray();
+			for (int i = 0; i < instances.Length; i++)
 			{
-				_excelInstances[i].Exit();
+				instances[i].Exit();
 			}
 		}
 	}

@@ -5,7 +5,7 @@ using System.Linq;
 using DataAccessLayer.DBOperations;
 using Xunit;
 
-namespace Tests.DataAccessLayer
+namespace Tests.DataAccess
 {
     public class GenericOperationsTests
     {

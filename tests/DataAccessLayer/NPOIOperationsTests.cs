@@ -5,7 +5,7 @@ using NPOI.SS.UserModel;
 using Xunit;
 using CellType = DataAccessLayer.ExcelOperations.CellType;
 
-namespace Tests.DataAccessLayer
+namespace Tests.DataAccess
 {
     public class NPOIOperationsTests
     {
