@@ -19,6 +19,12 @@ namespace Tests.HizliModelleme
     public class ModuleWindowTests : CatiaTestBase
     {
         readonly ModuleWindow _window = new ModuleWindow();
+        readonly Label _status = new Label();
+
+        public ModuleWindowTests()
+        {
+            Logger.RegisterStatus(_status, null);
+        }
 
         void Choose(string group, string item = null)
         {
@@ -90,6 +96,7 @@ namespace Tests.HizliModelleme
 
             Choose("PowerCopy", "KoseYuvarlama.CATPart");
             Assert.False(_window.RunSelectedItem());
+            Assert.Contains("aktif bir part dökümanı bulunamadı", _status.Text);
         }
 
         [Fact]
@@ -117,12 +124,10 @@ namespace Tests.HizliModelleme
         [Fact]
         public void Run_MissingFile_IsLoggedAndStops()
         {
-            var status = new Label();
-            Logger.RegisterStatus(status, null);
             ChooseOwn("Parcalar", "Yok.CATPart", "PartDesign");
 
             Assert.False(_window.RunSelectedItem());
-            Assert.Contains("bulunamadı", status.Text);
+            Assert.Contains("dosyası bulunamadı", _status.Text);
             Assert.Equal(0, App.Documents.Count);
         }
     }
