@@ -1,5 +1,5 @@
 // Stands in for CATIA V5's DRAFTINGITF automation library (drawings): CATIA is a CAD system that can't run here.
-// Views keep what they were given; nothing is projected.
+// Views keep what they were given and come with their title; nothing is projected.
 using INFITF;
 
 namespace DRAFTINGITF
@@ -19,6 +19,7 @@ namespace DRAFTINGITF
         public DrawingView Add(ref string name)
         {
             var view = new DrawingView { Name = name, _parent = this };
+            view.Texts._items.Add(new AnyObject { Name = name, _parent = view.Texts }); // a new view comes with its title
             _items.Add(view);
             return view;
         }

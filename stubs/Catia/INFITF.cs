@@ -452,9 +452,7 @@ namespace INFITF
 
         public void PutBackgroundColor(object[] color) => _backgroundColor = color;
 
-        public void CaptureToFile(CatCaptureFormat format, string file)
-        {
-        }
+        public void CaptureToFile(CatCaptureFormat format, string file) => _capture(file);
     }
 
     public partial class Viewer3D : Viewer

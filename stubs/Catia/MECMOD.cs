@@ -61,6 +61,7 @@ namespace MECMOD
 
         public void BeginInstanceFactory(ref string name, ref string file)
         {
+            if (!System.IO.File.Exists(file)) throw new COMException("The method BeginInstanceFactory failed: no file " + file);
             _name = name;
             _file = file;
         }
@@ -71,7 +72,7 @@ namespace MECMOD
 
         public void PutInputData(ref string name, object value) => _inputs[name] = value;
 
-        public AnyObject Instantiate() => null;
+        public AnyObject Instantiate() => _instantiate();
 
         public void EndInstantiate()
         {

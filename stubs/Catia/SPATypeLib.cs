@@ -1,5 +1,5 @@
 // Stands in for CATIA V5's SPATypeLib automation library (clash analysis): CATIA is a CAD system that can't run here.
-// No geometry is computed: a clash holds the conflicts it was given.
+// No geometry is computed: a clash holds the conflicts that its computation found.
 using System.IO;
 using INFITF;
 
@@ -29,11 +29,9 @@ namespace SPATypeLib
 
     public partial class Clash : AnyObject
     {
-        internal int _computations;
-
         public Conflicts Conflicts { get; } = new Conflicts();
 
-        public void Compute() => _computations++;
+        public void Compute() => _compute();
 
         public void Export(CatClashExportType type, ref string file)
         {
