@@ -35,7 +35,14 @@ namespace INFITF
 
     internal static class Store
     {
-        internal static DocumentModel Read(string file) => JsonConvert.DeserializeObject<DocumentModel>(File.ReadAllText(file));
+        // A linked file may be named relative to the folder of the file that links it
+        internal static DocumentModel Read(string file)
+        {
+            var model = JsonConvert.DeserializeObject<DocumentModel>(File.ReadAllText(file));
+            foreach (var child in model.Children ?? new List<InstanceModel>())
+                child.File = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(file)), child.File);
+            return model;
+        }
 
         internal static string Write(DocumentModel model) => JsonConvert.SerializeObject(model, Formatting.Indented);
 

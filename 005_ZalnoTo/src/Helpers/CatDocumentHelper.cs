@@ -64,7 +64,7 @@ namespace ZalnoTo.Helpers
             Document cDoc = GetCheckedDocument(isOpenNew);
             if (cDoc == null) return null;
             cDoc.Selection.Clear();
-            var selectedDocument = CatDocument.SelectDocument(CatDocument.DocumentSelectionType.Product, message) as ProductDocument;
+            var selectedDocument = CatDocument.SelectDocument(CatDocument.DocumentSelectionType.PRODUCT, message) as ProductDocument;
             if (selectedDocument == null)
             {
                 Logger.LogWarning("CATIA'dan döküman okunamadı");

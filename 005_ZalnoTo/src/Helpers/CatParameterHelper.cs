@@ -77,7 +77,7 @@ namespace ZalnoTo.Helpers
         #endregion
 
         #region Stoper Helper
-        public static void SetMidadorIdentifier(AnyObject target, string identifier)
+        public static void SetMidadorIdentifier(AnyObject target, string identifier = Generic._midadorIDX)
         {
             CatiaAccessLayer.CatiaParameter.AddParameterWithCheck(target, identifier, string.Empty, false);
             CatiaAccessLayer.CatiaParameter.SetParameterVisible(target, identifier, false);

@@ -40,7 +40,7 @@ namespace ZalnoTo.Helpers
             }
         }
 
-        public static string GetPartName(string standard, string type)
+        public static string GetPartName(string standard, string type = "Part")
         {
             var queryColumn = "STANDARD";
             var query = new string[]
@@ -48,7 +48,7 @@ namespace ZalnoTo.Helpers
                     $"LENGTH({queryColumn}) = {standard.Length + 8}",
                     $"Type = '{EscapeSql(type)}'" };
 
-            var dbResults = Generic._dbSqlite.GetTable("STANDARDGROUPS", new string[] { queryColumn }, query);
+            var dbResults = Generic._dbSqlite.GetTable("STANDARDGROUPS", new string[] { queryColumn }, query, new string[0]);
             if (dbResults != null && dbResults.Rows != null && dbResults.Rows.Count > 0)
             {
                 return dbResults.Rows[0][queryColumn].ToString();
@@ -60,7 +60,7 @@ namespace ZalnoTo.Helpers
         {
             var partName = GetPartName(parcaAdi, "Part");
 
-            return Generic._dbSqlite.GetTable("STANDARDGROUPS", new string[] { "Revizyon_Numarasi", "Revizyon_Tarihi" }, new string[] { $" [STANDARD] = '{EscapeSql(partName)}'"});
+            return Generic._dbSqlite.GetTable("STANDARDGROUPS", new string[] { "Revizyon_Numarasi", "Revizyon_Tarihi" }, new string[] { $" [STANDARD] = '{EscapeSql(partName)}'"}, new string[0]);
         }
         #endregion
 
@@ -81,7 +81,7 @@ namespace ZalnoTo.Helpers
                 }
 
                 var netOfficeOperations = new NetOfficeOperations();
-                if (netOfficeOperations.CreateInstance(destinationExcelPath)._return == ReturnDataType._fail)
+                if (netOfficeOperations.CreateInstance(destinationExcelPath)._return == ReturnDataType.error)
                 {
                     Utilities.Logger.LogWarning("Şablon dosya okunurken bir hata oluştu");
                     return null;
@@ -175,7 +175,7 @@ namespace ZalnoTo.Helpers
             internal static List<ParameterType> GetPartData(string partName, string companyName)
             {
                 List<string> query = new List<string>();
-                System.Data.DataTable dt = Generic._dbSqlite.GetTable(partName, new string[0], query.ToArray());
+                System.Data.DataTable dt = Generic._dbSqlite.GetTable(partName, new string[0], query.ToArray(), new string[0]);
                 if (dt == null || dt.Rows == null)
                 {
                     Utilities.Logger.LogWarning("Seçilen tipe ait bilgiler veritabanından alınamadı");

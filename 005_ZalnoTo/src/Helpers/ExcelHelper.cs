@@ -80,7 +80,7 @@ namespace ZalnoTo.Helpers
             foreach (var cell in cellTypes)
             {
                 var result = excelHandler.WriteCellData(sheetName, cell);
-                if (result._return == ReturnDataType._fail)
+                if (result._return == ReturnDataType.error)
                 {
                     string cellString = $"[{cell._rowIndex},{cell._columnIndex}]";
                     Utilities.Logger.LogError($"{cellString} hücresine '{cell._data}' verisi yazılamadı");
@@ -139,7 +139,7 @@ namespace ZalnoTo.Helpers
                 targetType._rowIndex = rowIndex;
                 targetType._rowCount = dtPartsData.Rows.Count;
 
-                targetType._dataType = CellDataType._array;
+                targetType._dataType = CellDataType.multipleText;
                 targetType._dataArray = new object[dtPartsData.Rows.Count, 1];
 
                 for (int j = 0; j < dtPartsData.Rows.Count; j++)
