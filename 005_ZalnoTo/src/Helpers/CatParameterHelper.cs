@@ -65,6 +65,7 @@ namespace ZalnoTo.Helpers
                 ParameterType parameter = new ParameterType()
                 {
                     ParamName = dr["Parametre"].ToString(),
+                    ParamValue = string.Empty,
                     IsFillRequired = dr["Doluluk"].ToString() == "1",
                     IsRequiredForControl = dtParameters.Columns.Contains("IsRequiredForControl") && dr["IsRequiredForControl"].ToString() == "1"
                 };
