@@ -65,6 +65,7 @@ namespace ZalnoTo.Helpers
                 ParameterType parameter = new ParameterType()
                 {
                     ParamName = dr["Parametre"].ToString(),
+                    ParamValue = string.Empty,
                     IsFillRequired = dr["Doluluk"].ToString() == "1",
                     IsRequiredForControl = dtParameters.Columns.Contains("IsRequiredForControl") && dr["IsRequiredForControl"].ToString() == "1"
                 };
@@ -77,7 +78,7 @@ namespace ZalnoTo.Helpers
         #endregion
 
         #region Stoper Helper
-        public static void SetMidadorIdentifier(AnyObject target, string identifier)
+        public static void SetMidadorIdentifier(AnyObject target, string identifier = Generic._midadorIDX)
         {
             CatiaAccessLayer.CatiaParameter.AddParameterWithCheck(target, identifier, string.Empty, false);
             CatiaAccessLayer.CatiaParameter.SetParameterVisible(target, identifier, false);
