@@ -6,7 +6,7 @@ namespace DataAccessLayer
 {
     public static class Extensions
     {
-        [Explanatory("Catia Montaj Dosyası")]
+        [Explanatory("Catia Parça Dosyası")]
         public const string CatPart = ".CatPart";
         [Explanatory("Catia Montaj Dosyası")]
         public const string CatProduct = ".CatProduct";

@@ -70,7 +70,13 @@ namespace INFITF
             set => _displayFileAlerts = value;
         }
 
-        public void StartCommand(string command) => _commands.Add(command);
+        // "Open in New Window" makes the document of the selected component the active one; other commands are only recorded
+        public void StartCommand(string command)
+        {
+            _commands.Add(command);
+            if (command == "Open in New Window" && _active?.Selection._items.FirstOrDefault()?.Value is Product product)
+                Documents._activate((Document)product.ReferenceProduct.Parent);
+        }
 
         public string GetWorkbenchId()
         {

@@ -113,6 +113,8 @@ namespace Tests.Catia
             Assert.Equal(file, linked.FullName);
             Assert.True(CatDocument.OpenNewDocument(((ProductDocument)linked).Product.Products.Item("PartA.1"), true));
             Assert.Equal(Path.Combine(_folder, "PartA.CATPart"), App.ActiveDocument.FullName);
+            Assert.True(CatDocument.OpenNewDocument(((ProductDocument)linked).Product.Products.Item("PartA.1"), false));
+            Assert.NotEqual(Path.Combine(_folder, "PartA.CATPart"), App.ActiveDocument.FullName);
 
             var copy = (ProductDocument)CatDocument.OpenNewDocument(file, false);
             Assert.NotEqual(file, copy.FullName);

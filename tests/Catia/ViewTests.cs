@@ -64,8 +64,9 @@ namespace Tests.Catia
             Assert.Same(partA, root.Selection.Item(1).Value);
             CatiaCommand.OpenInNewWindow(partB);
             Assert.Same(partB, root.Selection.Item(1).Value);
+            Assert.Same(partB.ReferenceProduct.Parent, App.ActiveDocument);
             Assert.False(CatiaCommand.DefineInWorkObject(partA));
-            Assert.Same(partA, root.Selection.Item(1).Value);
+            Assert.Same(partA, App.ActiveDocument.Selection.Item(1).Value);
             CatiaCommand.ToggleCompassVisibility();
             Assert.True(CatiaCommand.GenerateBalloons());
             CatiaCommand.ZoomIn();

@@ -49,8 +49,8 @@ namespace Tests.DataAccess
         [Fact]
         public void ExplanatoryBuildsDialogFilter()
         {
-            Assert.Equal("Catia Montaj Dosyası|*.CatProduct|Veritabanı Dosyası|*.db",
-                Extensions.GetExplanatory(new List<string> { Extensions.CatProduct, ".unknown", Extensions.db }));
+            Assert.Equal("Catia Montaj Dosyası|*.CatProduct|Catia Parça Dosyası|*.CatPart|Veritabanı Dosyası|*.db",
+                Extensions.GetExplanatory(new List<string> { Extensions.CatProduct, Extensions.CatPart, ".unknown", Extensions.db }));
         }
 
         public class Row { public string Name { get; set; } public int Count { get; set; } }

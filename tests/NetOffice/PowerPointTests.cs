@@ -72,7 +72,7 @@ namespace Tests.NetOffice
         }
 
         [Fact]
-        public void RefusesMissingFileAndNoPresentation()
+        public void RefusesMissingFileAndNoPresentation_ClosesWithoutSaving()
         {
             var ops = new NetOfficeOperations();
             Assert.Equal(ReturnDataType.error, ops.CreateInstance(Path.Combine(_dir, "yok.pptx"))._return);
@@ -80,6 +80,14 @@ namespace Tests.NetOffice
             Assert.Equal(ReturnDataType.error, ops.CopyLastSlideToEnd()._return);
             Assert.Equal(ReturnDataType.error, ops.WriteData(new EntryType())._return);
             Assert.Equal(ReturnDataType.error, ops.SaveAndClose()._return);
+
+            string path = MakePresentation();
+            Assert.Equal(ReturnDataType.success, ops.CreateInstance(path)._return);
+            Assert.Equal(ReturnDataType.success, ops.AddSlideToEnd()._return);
+            Assert.Equal(ReturnDataType.success, ops.Close(false)._return);
+            Assert.Equal(ReturnDataType.error, ops.Close(true)._return);
+            using (var document = PresentationDocument.Open(path, false))
+                Assert.Single(document.PresentationPart.Presentation.SlideIdList.Elements<P.SlideId>());
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using CatiaAccessLayer;
+using CatiaAccessLayer.CatDocument;
 using DataAccessLayer;
 using INFITF;
 using ProductStructureTypeLib;
@@ -36,6 +37,34 @@ namespace Tests.ZalnoTo
             Assert.True(File.Exists(Path.Combine(saveFolder, "STOPER_PIM.CatPart")));
             Assert.Equal(new[] { script + "#CATMain", script + "#CATMain" }, SystemService._scripts);
             Assert.False(Directory.Exists(Path.GetDirectoryName(template)));
+        }
+
+        [Fact]
+        public void ProcessProduct_NamesASubAssemblyInItsOwnDocument()
+        {
+            // KALIP holds PartA and Sub, Sub holds PartB; Sub's file lies outside the template's folder
+            var root = CatDocument.AddNewProductDocument();
+            CatDocument.AddNewPartDocumentTo(root.Product, "PartA");
+            var sub = CatDocument.AddNewProductDocumentTo(root, "Sub");
+            CatDocument.AddNewPartDocumentTo(sub.Product, "PartB");
+            string subFile = Path.Combine(_folder, "Sub.CATProduct");
+            sub.SaveAs(subFile);
+            Directory.CreateDirectory(Path.Combine(_folder, "app"));
+            string template = Path.Combine(_folder, "app", "KALIP.CATProduct");
+            root.SaveAs(template);
+            CloseAll();
+            File.SetLastWriteTimeUtc(subFile, new System.DateTime(2000, 1, 1));
+            string script = DataHelper.CopyNamingScript(BomTests._zalnoTo);
+            string saveFolder = Directory.CreateDirectory(Path.Combine(_folder, "kalip")).FullName;
+            SystemService._scripts.Clear();
+
+            var document = (ProductDocument)ProductOps.ProcessProduct(template, saveFolder, script);
+
+            Assert.Equal(3, SystemService._scripts.Count);
+            Assert.True(File.GetLastWriteTimeUtc(subFile).Year > 2000);
+            Assert.Equal(new[] { "PartA.1", "Sub.1" }, document.Product.Products.Cast<Product>().Select(p => p.Name));
+            Assert.Equal("PartB.1", document.Product.Products.Item("Sub.1").Products.Item(1).Name);
+            Assert.True(File.Exists(Path.Combine(saveFolder, "Sub.CATProduct")));
         }
 
         [Fact]

@@ -62,12 +62,17 @@ namespace Tests.ZalnoTo
         }
 
         [Fact]
-        public void StandardPart_WithoutDataOrTable_IsRefused()
+        public void EveryListedStandard_IsCopiedAndTakesItsParameters_AnUnlistedOneIsRefused()
         {
-            Assert.Equal("", PartOps.CopyPartToAppData("DIN6325", _folder, Source));
+            foreach (var standard in DataHelper.ParcaMontaj.GetGroupsStandards("Part").SelectMany(g => g.Standards))
+            {
+                Assert.Equal(Path.Combine(_folder, "StdData", standard.FullName + ".CatPart"), PartOps.CopyPartToAppData(standard.NameTr, _folder, Source));
+                Assert.True(PartOps.SetPartParameters(standard.NameTr, CatDocument.AddNewPartDocument()));
+            }
 
+            Assert.Equal("", PartOps.CopyPartToAppData("DIN933", _folder, Source));
             var part = CatDocument.AddNewPartDocument();
-            Assert.False(PartOps.SetPartParameters("GAZLI_YAY_ÇUBUĞU", part));
+            Assert.False(PartOps.SetPartParameters("DIN933", part));
             Assert.Equal(0, part.Part.Parameters.Count);
         }
     }

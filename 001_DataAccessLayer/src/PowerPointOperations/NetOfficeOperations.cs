@@ -205,7 +205,8 @@ namespace DataAccessLayer.PowerPointOperations
             {
                 try
                 {
-                    _presentation.Save();
+                    if (isSave)
+                        _presentation.Save();
                     _presentation = null;
                     _application.Quit();
                     _application = null;

@@ -461,7 +461,7 @@ namespace CatiaAccessLayer.CatDocument
             string nextExtension = CatDocument.IsPartDocument(product) ? ".CATPart" : ".CATProduct";
             fileName = Path.Combine(path, fileName + nextExtension);
 
-            return OpenNewDocument(fileName, true) != null;
+            return OpenNewDocument(fileName, keepLink) != null;
         }
 
         /// <summary>
