@@ -147,7 +147,6 @@ namespace AKTAP
             this.lnkUserInfo.Name = "lnkUserInfo";
             this.lnkUserInfo.Size = new System.Drawing.Size(120, 50);
             this.lnkUserInfo.Text = "Kullanıcı Bilgisi";
-            this.lnkUserInfo.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.lnkUserInfo.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.lnkUserInfo_LinkClicked);
             // 
             // pbPoweredBy

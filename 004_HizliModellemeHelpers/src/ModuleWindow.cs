@@ -50,6 +50,13 @@ namespace HizliModelleme
             LoadItems();
         }
 
+        // İlk öğenin düzenleyicileri, pencere yerleşip boyutunu aldıktan sonra yeniden kurulur.
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            BeginInvoke(new Action(() => cmbItem_SelectedIndexChanged(this, e)));
+        }
+
         // Modülün veritabanındaki öğeleri okur ve gruplarını listeler.
         private void LoadItems()
         {

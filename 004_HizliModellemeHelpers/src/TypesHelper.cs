@@ -140,7 +140,7 @@ namespace HizliModelleme.Helpers
                 nud.Name = pnlRight.Name.Replace("pnl", "nud");
                 nud.Increment = 1;
                 nud.AutoSize = true;
-                nud.Dock = DockStyle.Right;
+                nud.Dock = DockStyle.Fill;
                 nud.Maximum = 999;
                 try
                 {

@@ -88,6 +88,25 @@ namespace Tests.HizliModelleme
         }
 
         [Fact]
+        public void GroupChangedOnScreen_RunsTheNewItemWithItsOwnParameters()
+        {
+            using (var form = new Form())
+            {
+                form.Controls.Add(_window);
+                form.Show();
+                System.Windows.Forms.Application.DoEvents();
+                Choose("Makrolar");
+                Choose("Parcalar");
+
+                Assert.True(_window.RunSelectedItem());
+                var document = App.ActiveDocument;
+                File.Delete(document.FullName);
+                Assert.Equal(new[] { "100", "4", "Çelik", "Flanş", "true", "A" },
+                    CatiaAccessLayer.CatiaParameter.GetParameterValues(((MECMOD.PartDocument)document).Part, false));
+            }
+        }
+
+        [Fact]
         public void RunMacro_RunsItFromTheItemFolder_AndAPowerCopyNeedsAnOpenPart()
         {
             Choose("Makrolar", "ParcaNumarasi.CATScript");

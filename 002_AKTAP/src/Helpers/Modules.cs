@@ -153,11 +153,13 @@ namespace AKTAP.Helpers
             {
                 // The tree view follows the module control's enabled state through SetAppEnable.
                 moduleControl.EnabledChanged += SetAppEnable;
+                // The border is set before the control has a window: setting it later recreates the
+                // window, and under Mono the old child windows then stay on screen.
+                moduleControl.BorderStyle = BorderStyle.FixedSingle;
                 container.Controls.Add(moduleControl);
                 Helpers.Company.SetAllControlsFont(container.Controls);
                 Helpers.Company.SetBackground(moduleControl);
                 moduleControl.Dock = DockStyle.Fill;
-                moduleControl.BorderStyle = BorderStyle.FixedSingle;
             }
             container.Visible = true;
         }
