@@ -13,7 +13,7 @@ namespace Tests.Catia
     public class DocumentTests : CatiaTestBase
     {
         // Root ─ PartA.1, Sub.1 ─ PartB.1
-        static ProductDocument BuildAssembly(out Product partA, out Product sub, out Product partB)
+        internal static ProductDocument BuildAssembly(out Product partA, out Product sub, out Product partB)
         {
             var root = CatDocument.AddNewProductDocument();
             partA = CatDocument.AddNewPartDocumentTo(root.Product, "PartA");

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using CatiaAccessLayer;
-using CatiaAccessLayer.CatDocument;
 using DataAccessLayer;
 using INFITF;
 using ProductStructureTypeLib;
@@ -43,12 +42,9 @@ namespace Tests.ZalnoTo
         public void ProcessProduct_NamesASubAssemblyInItsOwnDocument()
         {
             // KALIP holds PartA and Sub, Sub holds PartB; Sub's file lies outside the template's folder
-            var root = CatDocument.AddNewProductDocument();
-            CatDocument.AddNewPartDocumentTo(root.Product, "PartA");
-            var sub = CatDocument.AddNewProductDocumentTo(root, "Sub");
-            CatDocument.AddNewPartDocumentTo(sub.Product, "PartB");
+            var root = DocumentTests.BuildAssembly(out _, out var sub, out _);
             string subFile = Path.Combine(_folder, "Sub.CATProduct");
-            sub.SaveAs(subFile);
+            ((Document)sub.ReferenceProduct.Parent).SaveAs(subFile);
             Directory.CreateDirectory(Path.Combine(_folder, "app"));
             string template = Path.Combine(_folder, "app", "KALIP.CATProduct");
             root.SaveAs(template);
