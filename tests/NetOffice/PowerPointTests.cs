@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -72,6 +73,36 @@ namespace Tests.NetOffice
         }
 
         [Fact]
+        public void InsertsCopiesAndClearsAtAnIndex_SavesAsAnotherFile()
+        {
+            string path = MakePresentation(), copy = Path.Combine(_dir, "kopya.pptx"), png = ExcelTests.MakePng(_dir, "p.png");
+            var ops = new NetOfficeOperations();
+            ops.CreateInstance(path);
+            Assert.Equal(ReturnDataType.success, ops.WriteDataSerial(new List<EntryType> {
+                new EntryType { _slideIndex = 1, _dataType = EntryDataType.text, _data = "Bir", _size = new Size(200, 50), _font = new Font("Arial", 12) },
+                new EntryType { _slideIndex = 1, _dataType = EntryDataType.picture, _data = png, _size = new Size(100, 60) } })._return);
+            Assert.Equal(ReturnDataType.success, ops.AddSlideToIndex(1)._return);
+            Assert.Equal(ReturnDataType.success, ops.CopySlideToIndex(2, 1)._return);
+            Assert.Equal(ReturnDataType.success, ops.WritePictures(new List<EntryType> { new EntryType { _slideIndex = 2, _dataType = EntryDataType.picture, _data = png, _size = new Size(10, 10) } })._return);
+            Assert.Equal(ReturnDataType.success, ops.SaveAs(copy)._return);
+            Assert.Equal(ReturnDataType.success, ops.RemoveSlideShapes(3)._return);
+            Assert.Equal(ReturnDataType.success, ops.Save()._return);
+            Assert.Equal(ReturnDataType.success, ops.Close()._return);
+
+            using (var document = PresentationDocument.Open(copy, false))
+            {
+                PresentationPart presentation = document.PresentationPart;
+                var slides = presentation.Presentation.SlideIdList.Elements<P.SlideId>().Select(id => (SlidePart)presentation.GetPartById(id.RelationshipId)).ToList();
+                Assert.Equal(new[] { "Bir", "", "" }, slides.Select(s => s.Slide.InnerText));
+                Assert.Equal(new[] { 1, 1, 0 }, slides.Select(s => s.ImageParts.Count()));
+                Assert.Empty(slides[2].Slide.CommonSlideData.ShapeTree.Elements<P.Shape>());
+            }
+
+            using (var document = PresentationDocument.Open(path, false))
+                Assert.Equal("", document.PresentationPart.SlideParts.Single().Slide.InnerText);
+        }
+
+        [Fact]
         public void RefusesMissingFileAndNoPresentation_ClosesWithoutSaving()
         {
             var ops = new NetOfficeOperations();
@@ -84,6 +115,7 @@ namespace Tests.NetOffice
             string path = MakePresentation();
             Assert.Equal(ReturnDataType.success, ops.CreateInstance(path)._return);
             Assert.Equal(ReturnDataType.success, ops.AddSlideToEnd()._return);
+            Assert.Equal(ReturnDataType.error, ops.WritePictures(new List<EntryType> { new EntryType { _slideIndex = 2, _dataType = EntryDataType.text } })._return);
             Assert.Equal(ReturnDataType.success, ops.Close(false)._return);
             Assert.Equal(ReturnDataType.error, ops.Close(true)._return);
             using (var document = PresentationDocument.Open(path, false))

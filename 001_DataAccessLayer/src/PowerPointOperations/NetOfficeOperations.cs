@@ -48,7 +48,20 @@ namespace DataAccessLayer.PowerPointOperations
         }
         public ReturnType AddSlideToIndex(int index)
         {
-            return new ReturnType();
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.Slides.Add(index, NetOffice.PowerPointApi.Enums.PpSlideLayout.ppLayoutCustom);
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
         }
         public ReturnType CopySlideToEnd(int fromIndex)
         {
@@ -91,7 +104,21 @@ namespace DataAccessLayer.PowerPointOperations
         }
         public ReturnType CopySlideToIndex(int fromIndex, int toIndex)
         {
-            return new ReturnType();
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.Slides[fromIndex].Copy();
+                    _presentation.Slides.Paste(toIndex);
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
         }
         public ReturnType WritePicture(EntryType data)
         {
@@ -125,6 +152,13 @@ namespace DataAccessLayer.PowerPointOperations
         }
         public ReturnType WritePictures(List<EntryType> data)
         {
+            foreach (EntryType entry in data)
+            {
+                ReturnType result = WritePicture(entry);
+                if (result._return == ReturnDataType.error)
+                    return result;
+            }
+
             return new ReturnType();
         }
         public ReturnType WriteData(EntryType data)
@@ -157,11 +191,33 @@ namespace DataAccessLayer.PowerPointOperations
         }
         public ReturnType WriteDataSerial(List<EntryType> data)
         {
+            foreach (EntryType entry in data)
+            {
+                ReturnType result = WriteData(entry);
+                if (result._return == ReturnDataType.error)
+                    return result;
+            }
+
             return new ReturnType();
         }
         public ReturnType RemoveSlideShapes(int slideIndex)
         {
-            return new ReturnType();
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    var shapes = _presentation.Slides[slideIndex].Shapes;
+                    for (int i = shapes.Count; i >= 1; i--)
+                        shapes[i].Delete();
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
         }
         public ReturnType SaveAndClose()
         {
@@ -185,19 +241,61 @@ namespace DataAccessLayer.PowerPointOperations
         }
         public ReturnType Save()
         {
-            return new ReturnType();
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.Save();
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
         }
         public ReturnType SaveAs(string path)
         {
-            return new ReturnType();
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.SaveAs(path);
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
         }
         public ReturnType SaveAsAndClose(string path)
         {
-            return new ReturnType();
+            if (_application != null && _presentation != null)
+            {
+                try
+                {
+                    _presentation.SaveAs(path);
+                    _presentation = null;
+                    _application.Quit();
+                    _application = null;
+                    return new ReturnType();
+                }
+                catch (Exception ex)
+                {
+                    return new ReturnType(ex.Message, ReturnDataType.error);
+                }
+            }
+            else
+                return new ReturnType("Application instance is null", ReturnDataType.error);
         }
         public ReturnType Close()
         {
-            return new ReturnType();
+            return Close(false);
         }
         public ReturnType Close(bool isSave)
         {
