@@ -3,6 +3,7 @@
  * workbook is an NPOI workbook (.xls through HSSF, .xlsx through XSSF). Only the members that
  * DataAccessLayer's NetOfficeOperations and ExcelExtended call are here. Cells are 1-based as in
  * Excel. A hyperlink on a picture goes on the cell under the picture's top left corner.
+ * The enums hold Excel's own values.
  */
 using System;
 using System.Collections;
@@ -438,5 +439,31 @@ namespace NetOffice.ExcelApi.Enums
     public enum XlFormatConditionOperator
     {
         xlBetween
+    }
+
+    public enum XlHAlign
+    {
+        xlHAlignGeneral = 1,
+        xlHAlignLeft = -4131,
+        xlHAlignCenter = -4108,
+        xlHAlignRight = -4152,
+        xlHAlignFill = 5,
+        xlHAlignJustify = -4130,
+        xlHAlignCenterAcrossSelection = 7,
+        xlHAlignDistributed = -4117
+    }
+
+    public enum XlVAlign
+    {
+        xlVAlignTop = -4160,
+        xlVAlignCenter = -4108,
+        xlVAlignBottom = -4107,
+        xlVAlignJustify = -4130,
+        xlVAlignDistributed = -4117
+    }
+
+    public enum XlPasteType
+    {
+        xlPasteFormats = -4122
     }
 }

@@ -2,7 +2,9 @@
  * Stands in for NetOffice's Excel Range, Font, Interior and Validation (NetOffice.ExcelApi): a
  * range is a 1-based block of an NPOI sheet's cells. Rows and Columns give the same block counted
  * and indexed by rows or by columns. Positions and sizes are in points, from the sheet's row
- * heights and column widths.
+ * heights and column widths. Alignments are set through NPOI's cell styles; Copy keeps the range
+ * for a later PasteSpecial in the same workbook, which pastes the copied cells' formats (their
+ * NPOI styles) from the target's top left cell.
  */
 using System;
 using System.Collections.Generic;
@@ -132,8 +134,10 @@ namespace NetOffice.ExcelApi
         public Validation Validation => new Validation(_worksheet, this);
         public Hyperlinks Hyperlinks => _worksheet.Hyperlinks;
 
+        /// <summary>The first row's height in points.</summary>
         public object RowHeight
         {
+            get => _worksheet.RowPoints(Row - 1);
             set
             {
                 for (int r = Row; r <= _lastRow; r++)
@@ -153,6 +157,49 @@ namespace NetOffice.ExcelApi
                     _worksheet._sheet.SetColumnWidth(c - 1, (int)(Convert.ToDouble(value) * 256));
                 }
             }
+        }
+
+        // Excel's alignments in the order of NPOI's HorizontalAlignment and VerticalAlignment values.
+        private static readonly XlHAlign[] HAligns = { XlHAlign.xlHAlignGeneral, XlHAlign.xlHAlignLeft, XlHAlign.xlHAlignCenter,
+            XlHAlign.xlHAlignRight, XlHAlign.xlHAlignFill, XlHAlign.xlHAlignJustify, XlHAlign.xlHAlignCenterAcrossSelection, XlHAlign.xlHAlignDistributed };
+        private static readonly XlVAlign[] VAligns = { XlVAlign.xlVAlignTop, XlVAlign.xlVAlignCenter, XlVAlign.xlVAlignBottom,
+            XlVAlign.xlVAlignJustify, XlVAlign.xlVAlignDistributed };
+
+        public object HorizontalAlignment
+        {
+            set => Restyle(style => style.Alignment = (NPOI.SS.UserModel.HorizontalAlignment)Array.IndexOf(HAligns, (XlHAlign)Convert.ToInt32(value)), null);
+        }
+
+        public object VerticalAlignment
+        {
+            set => Restyle(style => style.VerticalAlignment = (NPOI.SS.UserModel.VerticalAlignment)Array.IndexOf(VAligns, (XlVAlign)Convert.ToInt32(value)), null);
+        }
+
+        private static Range _copied;
+
+        public object Copy()
+        {
+            _copied = this;
+            return true;
+        }
+
+        /// <summary>Gives each cell the style of the copied cell at the same offset, or the default style where that cell is empty.</summary>
+        public object PasteSpecial(XlPasteType paste)
+        {
+            for (int r = 0; r <= _copied._lastRow - _copied.Row; r++)
+            {
+                for (int c = 0; c <= _copied._lastColumn - _copied.Column; c++)
+                {
+                    ICell from = _copied._worksheet.GetCell(_copied.Row + r, _copied.Column + c, false);
+                    ICell to = _worksheet.GetCell(Row + r, Column + c, from != null);
+                    if (to != null)
+                    {
+                        to.CellStyle = from?.CellStyle ?? _worksheet._sheet.Workbook.GetCellStyleAt(0);
+                    }
+                }
+            }
+
+            return true;
         }
 
         public void AutoFit()

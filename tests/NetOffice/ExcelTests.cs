@@ -99,6 +99,10 @@ namespace Tests.NetOffice
                 new CellType(CellDataType.picture, 2, 10, picture),
             };
             Assert.Equal(ReturnDataType.success, ops.WriteSheetData("Sheet1", cells)._return);
+            Assert.Equal(600, ops.GetRowHeight("Sheet1", 6));
+            ops.SetRowHeight("Sheet1", 2, 560);
+            ops.SetCellAlignment("Sheet1", 1, 1, (int)NPOI.SS.UserModel.HorizontalAlignment.Right, (int)VerticalAlignment.Top);
+            ops.CloneRowStyleFrom("Sheet1", 1, 4);
             Assert.Equal(ReturnDataType.success, ops.SaveAs(target)._return);
             ops.Exit();
 
@@ -114,6 +118,11 @@ namespace Tests.NetOffice
             Assert.Equal(new byte[] { 255, 0, 0 }, ((XSSFCellStyle)sheet.GetRow(0).GetCell(1).CellStyle).FillForegroundXSSFColor.RGB);
             Assert.Equal(new byte[] { 0, 0, 255 }, ((XSSFFont)sheet.GetRow(0).GetCell(2).CellStyle.GetFont(sheet.Workbook)).GetXSSFColor().RGB);
             Assert.Equal(30, sheet.GetRow(5).HeightInPoints);
+            Assert.Equal(28, sheet.GetRow(1).HeightInPoints);
+            Assert.Equal(NPOI.SS.UserModel.HorizontalAlignment.Right, title.CellStyle.Alignment);
+            Assert.Equal(VerticalAlignment.Top, title.CellStyle.VerticalAlignment);
+            Assert.Equal(title.CellStyle.Index, sheet.GetRow(3).GetCell(0).CellStyle.Index);
+            Assert.Equal(new byte[] { 255, 0, 0 }, ((XSSFCellStyle)sheet.GetRow(3).GetCell(1).CellStyle).FillForegroundXSSFColor.RGB);
             Assert.Equal(20 * 256, sheet.GetColumnWidth(3));
             Assert.Equal("Evet", sheet.GetRow(6).GetCell(0).StringCellValue);
             Assert.Equal("Evet,Hayır", string.Join(",", sheet.GetDataValidations().Single().ValidationConstraint.ExplicitListValues).Trim('"'));
@@ -132,10 +141,12 @@ namespace Tests.NetOffice
             var table = new DataTable();
             table.Columns.Add("X");
             table.Columns.Add("Y");
+            table.Rows.Add("Tedarikçi", "3");
 
             Assert.Equal(ReturnDataType.success, ops.CreateSheet("Yeni", table)._return);
             Assert.Equal(ReturnDataType.error, ops.CreateSheet("Yeni", table)._return);
             Assert.Equal("Y", ops.GetCellValue("Yeni", 1, 2));
+            Assert.Equal("Tedarikçi", ops.GetCellValue("Yeni", 2, 1));
             Assert.Equal(ReturnDataType.success, ops.RenameSheet(3, "Kodlar")._return);
             Assert.Equal(ReturnDataType.success, ops.CopySheetFrom(2, "Kopya")._return);
             Assert.Equal(new[] { "Yeni", "Veri", "Kodlar", "Kopya" }, ops.GetSheetNames());

@@ -318,6 +318,23 @@ namespace DataAccessLayer.ExcelOperations
                 }
             }
 
+            for (int row = 0; row < data.Rows.Count; row++)
+            {
+                for (int column = 0; column < data.Columns.Count; column++)
+                {
+                    ReturnType rt = WriteCellData(sheetName, new CellType() {
+                        _columnIndex = column + 1,
+                        _rowIndex = row + 2,
+                        _data = data.Rows[row][column].ToString(),
+                        _dataType = CellDataType.text
+                    });
+                    if (rt._return == ReturnDataType.error)
+                    {
+                        return rt;
+                    }
+                }
+            }
+
             return new ReturnType() { _return = ReturnDataType.success };
         }
 
@@ -553,12 +570,26 @@ namespace DataAccessLayer.ExcelOperations
 
         public int GetRowHeight(string sheetName, int rowIndex)
         {
-            return 0;
+            if (!DoCheck(sheetName))
+            {
+                return 0;
+            }
+
+            var workSheet = _workBook.Worksheets[sheetName] as Excel.Worksheet;
+            return Convert.ToInt32(Convert.ToDouble(workSheet.Cells[rowIndex, 1].RowHeight) * 20);
         }
 
         public void SetRowHeight(string sheetName, int row, int height)
         {
+            CellType cell = new CellType()
+            {
+                _dataType = CellDataType.rowHeight,
+                _data = height / 20.0,
+                _columnIndex = 1,
+                _rowIndex = row
+            };
 
+            WriteCellData(sheetName, cell);
         }
 
         public void SetCellColor(string sheetName, int row, int column, System.Drawing.Color color)
@@ -574,9 +605,38 @@ namespace DataAccessLayer.ExcelOperations
             WriteCellData(sheetName, cell);
         }
 
+        // NPOI'nin HorizontalAlignment / VerticalAlignment değerlerinin Excel karşılıkları, değer sırasıyla
+        private static readonly Excel.Enums.XlHAlign[] _hAligns =
+        {
+            Excel.Enums.XlHAlign.xlHAlignGeneral, Excel.Enums.XlHAlign.xlHAlignLeft, Excel.Enums.XlHAlign.xlHAlignCenter,
+            Excel.Enums.XlHAlign.xlHAlignRight, Excel.Enums.XlHAlign.xlHAlignFill, Excel.Enums.XlHAlign.xlHAlignJustify,
+            Excel.Enums.XlHAlign.xlHAlignCenterAcrossSelection, Excel.Enums.XlHAlign.xlHAlignDistributed
+        };
+
+        private static readonly Excel.Enums.XlVAlign[] _vAligns =
+        {
+            Excel.Enums.XlVAlign.xlVAlignTop, Excel.Enums.XlVAlign.xlVAlignCenter, Excel.Enums.XlVAlign.xlVAlignBottom,
+            Excel.Enums.XlVAlign.xlVAlignJustify, Excel.Enums.XlVAlign.xlVAlignDistributed
+        };
+
         public void SetCellAlignment(string sheetName, int row, int column, int hAlign, int vAlign)
         {
+            if (!DoCheck(sheetName))
+            {
+                return;
+            }
 
+            try
+            {
+                var workSheet = _workBook.Worksheets[sheetName] as Excel.Worksheet;
+                Excel.Range cell = workSheet.Cells[row, column];
+                cell.HorizontalAlignment = _hAligns[hAlign];
+                cell.VerticalAlignment = _vAligns[vAlign];
+            }
+            catch (Exception e)
+            {
+                Logger.LogError("Hücre hizalaması yapılırken bir hata oluştu",true);
+            }
         }
 
         public void AddMergedRegion(string sheetName, int firstRow, int lastRow, int firstColumn, int lastColumn)
@@ -600,6 +660,23 @@ namespace DataAccessLayer.ExcelOperations
 
         public void CloneRowStyleFrom(string sheetName, int fromRow, int toRow)
         {
+            if (!DoCheck(sheetName))
+            {
+                return;
+            }
+
+            try
+            {
+                var workSheet = _workBook.Worksheets[sheetName] as Excel.Worksheet;
+                Excel.Range used = workSheet.UsedRange;
+                int lastColumn = used.Column + used.Columns.Count - 1;
+                GetRange(workSheet, fromRow, fromRow, 1, lastColumn).Copy();
+                GetRange(workSheet, toRow, toRow, 1, lastColumn).PasteSpecial(Excel.Enums.XlPasteType.xlPasteFormats);
+            }
+            catch (Exception e)
+            {
+                Logger.LogError("Satır biçimi kopyalanırken bir hata oluştu",true);
+            }
         }
 
         public object AddImage(string sheetName, string imagePath, int rowIndex, int columnIndex, int rowSize,int columnSize)
