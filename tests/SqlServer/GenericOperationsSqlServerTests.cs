@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using DataAccessLayer.DBOperations;
 using Xunit;
@@ -57,6 +58,24 @@ namespace Tests.SqlServer
             Assert.Equal(DBNull.Value, table.Rows[0]["Note"]);
             Assert.Equal(new string('x', 9980), table.Rows[499]["Note"]);
             operations.DropTable("Bulk");
+        }
+
+        [Fact]
+        public void AddRowWithBytesParameterReadsBack()
+        {
+            GenericOperations operations = Connect();
+            operations.CreateTable("Parca", new[] { "Ad", "Resim" });
+            byte[] picture = new byte[9000];
+            new Random(17).NextBytes(picture);
+            string result = string.Empty;
+
+            Assert.True(operations.AddRow("Parca", new[] { "Ad", "Resim" }, new object[] { "Pim", "@resim" }, ref result,
+                new Dictionary<string, object> { { "resim", picture } }), result);
+
+            DataTable table = operations.GetTable("Parca");
+            Assert.Equal("Pim", table.Rows[0]["Ad"]);
+            Assert.Equal(picture, table.Rows[0]["Resim"]);
+            operations.DropTable("Parca");
         }
 
         [Fact]

@@ -2,14 +2,18 @@
  * Stand-in for Microsoft SQL Server: a small TDS 7.x endpoint on 127.0.0.1, written from the
  * protocol's public documentation (MS-TDS). It answers pre-login (no encryption) and a SQL login
  * (any user and password), runs each SQL batch on one SQLite database and returns result sets
- * (every column as nvarchar(max)) and row counts, and takes the metadata queries and the bulk load
- * (INSERT BULK + bulk load data) that SqlBulkCopy sends. No Windows login, RPC or transactions.
+ * (a column that holds bytes as varbinary(max), every other column as nvarchar(max)) and row counts,
+ * and takes the metadata queries and the bulk load (INSERT BULK + bulk load data) that SqlBulkCopy
+ * sends. RPC requests for sp_executesql (what SqlClient sends for a command with parameters) run their
+ * statement the same way with each parameter bound to its @name; other procedures are refused.
+ * No Windows login or transactions.
  * Start: mono SqlServer.exe <port> [SQLite database file; without one, a database in memory]
  */
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -68,7 +72,7 @@ namespace SqlServer
     {
         private const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttention = 0x20;
         private const string ServerName = "SqlServer stand-in";
-        private const byte IntType = 0x26, BinaryType = 0xA5, NVarCharType = 0xE7;
+        private const byte IntType = 0x26, BitType = 0x68, NumericType = 0x6C, FloatType = 0x6D, DateTimeType = 0x6F, BinaryType = 0xA5, NVarCharType = 0xE7;
         private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };   // SQL_Latin1_General_CP1_CI_AS
         private static readonly Regex TranCount = new Regex(@"^select @@trancount\s*;?", RegexOptions.IgnoreCase);
         private static readonly Regex FormatOnly = new Regex(@"^SET FMTONLY ON\s+(.*?)\s*SET FMTONLY OFF\s*;?", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -104,6 +108,7 @@ namespace SqlServer
                         case 0x12: PreLogin(message); break;
                         case 0x10: Login(message); break;
                         case 0x01: Batch(Encoding.Unicode.GetString(message, BitConverter.ToInt32(message, 0), message.Length - BitConverter.ToInt32(message, 0))); break;
+                        case 0x03: Rpc(new BinaryReader(new MemoryStream(message), Encoding.Unicode)); break;
                         case 0x07: BulkLoad(new BinaryReader(new MemoryStream(message), Encoding.Unicode)); break;
                         case 0x06: Done(DoneAttention, 0, 0); break;
                         default: Error("Message type " + type + " is not supported"); Done(DoneError, 0, 0); break;
@@ -222,7 +227,7 @@ namespace SqlServer
         /// <summary>
         /// Runs the statements SqlBulkCopy sends for the target's metadata itself, and the rest of the batch on SQLite
         /// </summary>
-        private void Batch(string sql)
+        private void Batch(string sql, params SqliteParameter[] parameters)
         {
             lock (_endpoint.Database)
             {
@@ -248,7 +253,7 @@ namespace SqlServer
                         }
                         else
                         {
-                            Execute(sql, false);
+                            Execute(sql, false, parameters);
                             break;
                         }
                         sql = sql.Substring(match.Length);
@@ -263,37 +268,122 @@ namespace SqlServer
             }
         }
 
-        private void Execute(string sql, bool metadataOnly)
+        private void Execute(string sql, bool metadataOnly, params SqliteParameter[] parameters)
         {
             using (SqliteCommand command = new SqliteCommand(sql, _endpoint.Database))
-            using (SqliteDataReader reader = command.ExecuteReader())
             {
-                do
+                command.Parameters.AddRange(parameters);
+                using (SqliteDataReader reader = command.ExecuteReader())
                 {
-                    if (reader.FieldCount == 0)
-                        continue;
-                    string[] names = new string[reader.FieldCount];
-                    byte[] types = new byte[names.Length];
-                    for (int i = 0; i < names.Length; i++)
+                    do
                     {
-                        names[i] = reader.GetName(i);
-                        types[i] = NVarCharType;
-                    }
-                    ColumnMetadata(names, types);
-                    int count = 0;
-                    while (!metadataOnly && reader.Read())
-                    {
-                        object[] values = new object[names.Length];
-                        for (int i = 0; i < values.Length; i++)
-                            values[i] = reader.IsDBNull(i) ? null : Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture);
-                        Row(values);
-                        count++;
-                    }
-                    Done(DoneMore | DoneCount, 0xC1, count);
-                } while (reader.NextResult());
-                if (reader.RecordsAffected >= 0)
-                    Done(DoneMore | DoneCount, 0, reader.RecordsAffected);
+                        if (reader.FieldCount == 0)
+                            continue;
+                        string[] names = new string[reader.FieldCount];
+                        byte[] types = new byte[names.Length];
+                        List<object[]> rows = new List<object[]>();
+                        while (!metadataOnly && reader.Read())
+                        {
+                            object[] values = new object[names.Length];
+                            for (int i = 0; i < values.Length; i++)
+                                values[i] = reader.IsDBNull(i) ? null : (object)Blob(reader, i) ?? Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture);
+                            rows.Add(values);
+                        }
+                        for (int i = 0; i < names.Length; i++)
+                        {
+                            names[i] = reader.GetName(i);
+                            types[i] = rows.Exists(values => values[i] is byte[]) ? BinaryType : NVarCharType;
+                        }
+                        ColumnMetadata(names, types);
+                        rows.ForEach(Row);
+                        Done(DoneMore | DoneCount, 0xC1, rows.Count);
+                    } while (reader.NextResult());
+                    if (reader.RecordsAffected >= 0)
+                        Done(DoneMore | DoneCount, 0, reader.RecordsAffected);
+                }
             }
+        }
+
+        /// <summary>
+        /// The cell's bytes if SQLite holds a blob there, else null (the reader reads a cell as its column's declared type)
+        /// </summary>
+        private static byte[] Blob(SqliteDataReader reader, int column)
+        {
+            try
+            {
+                byte[] data = new byte[reader.GetBytes(column, 0, null, 0, 0)];
+                reader.GetBytes(column, 0, data, 0, data.Length);
+                return data;
+            }
+            catch (InvalidCastException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// RPC request for sp_executesql: the statement, the parameters' declarations, then each parameter, run as a batch with the values bound
+        /// </summary>
+        private void Rpc(BinaryReader input)
+        {
+            try
+            {
+                input.ReadBytes(input.ReadInt32() - 4);   // ALL_HEADERS
+                ushort nameLength = input.ReadUInt16();
+                string procedure = nameLength == 0xFFFF ? "ProcID " + input.ReadUInt16() : new string(input.ReadChars(nameLength));
+                if (procedure != "ProcID 10" && !TableName(procedure).Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
+                    throw new NotSupportedException("Procedure " + procedure + " is not supported");
+                input.ReadUInt16();   // option flags
+                List<SqliteParameter> parameters = new List<SqliteParameter>();
+                while (input.BaseStream.Position < input.BaseStream.Length)
+                    parameters.Add(ReadParameter(input));
+                Batch((string)parameters[0].Value, parameters.Skip(2).ToArray());
+            }
+            catch (Exception ex)
+            {
+                Error(ex.Message);
+                Done(DoneError, 0, 0);
+            }
+        }
+
+        /// <summary>
+        /// One RPC parameter: name, status, type and value, the value as SQLite takes it
+        /// </summary>
+        private static SqliteParameter ReadParameter(BinaryReader input)
+        {
+            string name = new string(input.ReadChars(input.ReadByte()));
+            input.ReadByte();   // status flags
+            byte type = input.ReadByte();
+            bool shortLength = type >= BinaryType;   // (n)(var)char and (var)binary give their lengths in two bytes, the other types here in one
+            bool maxLength = (shortLength ? input.ReadUInt16() : input.ReadByte()) == 0xFFFF;
+            if (type == NVarCharType)
+                input.ReadBytes(Collation.Length);
+            byte scale = type == NumericType ? input.ReadBytes(2)[1] : (byte)0;   // precision, scale
+            byte[] data = shortLength ? ReadData(input, maxLength) : input.ReadBytes(input.ReadByte());
+            object value;
+            if (data == null || !shortLength && data.Length == 0)
+                value = DBNull.Value;
+            else if (type == NVarCharType)
+                value = Encoding.Unicode.GetString(data);
+            else if (type == IntType)
+                value = data.Length == 8 ? BitConverter.ToInt64(data, 0) : BitConverter.ToInt32(data, 0);
+            else if (type == FloatType)
+                value = BitConverter.ToDouble(data, 0);
+            else if (type == NumericType)
+            {
+                // sign, then the value without its decimal point, least significant byte first
+                Array.Resize(ref data, 17);
+                value = new decimal(BitConverter.ToInt32(data, 1), BitConverter.ToInt32(data, 5), BitConverter.ToInt32(data, 9), data[0] == 0, scale);
+            }
+            else if (type == BitType)
+                value = data[0] != 0;
+            else if (type == DateTimeType)
+                value = new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(data, 0)).AddTicks(BitConverter.ToUInt32(data, 4) * 100000L / 3);
+            else if (type == BinaryType)
+                value = data;
+            else
+                throw new NotSupportedException("Parameter type " + type + " is not supported");
+            return new SqliteParameter(name, value);
         }
 
         /// <summary>
@@ -360,7 +450,10 @@ namespace SqlServer
                         {
                             command.Parameters.Clear();
                             for (int i = 0; i < names.Length; i++)
-                                command.Parameters.AddWithValue("@p" + i, (object)ReadString(input, maxLength[i]) ?? DBNull.Value);
+                            {
+                                byte[] data = ReadData(input, maxLength[i]);
+                                command.Parameters.AddWithValue("@p" + i, data == null ? (object)DBNull.Value : Encoding.Unicode.GetString(data));
+                            }
                             command.ExecuteNonQuery();
                             count++;
                         }
@@ -387,19 +480,22 @@ namespace SqlServer
             return "INSERT INTO [" + _bulkTable + "] (" + columns + ") VALUES (" + values + ")";
         }
 
-        private static string ReadString(BinaryReader input, bool maxLength)
+        /// <summary>
+        /// A value with a two-byte length, or of a (max) type in chunks; null for NULL
+        /// </summary>
+        private static byte[] ReadData(BinaryReader input, bool maxLength)
         {
             if (!maxLength)
             {
                 ushort length = input.ReadUInt16();
-                return length == 0xFFFF ? null : Encoding.Unicode.GetString(input.ReadBytes(length));
+                return length == 0xFFFF ? null : input.ReadBytes(length);
             }
             if (input.ReadUInt64() == ulong.MaxValue)
                 return null;
             MemoryStream data = new MemoryStream();
             for (int chunk; (chunk = input.ReadInt32()) > 0;)
                 data.Write(input.ReadBytes(chunk), 0, chunk);
-            return Encoding.Unicode.GetString(data.ToArray());
+            return data.ToArray();
         }
 
         private void ColumnMetadata(string[] names, byte[] types)
@@ -417,7 +513,7 @@ namespace SqlServer
                     _out.Write(Collation);
                 }
                 else if (types[i] == BinaryType)
-                    _out.Write((ushort)8000);
+                    _out.Write((ushort)0xFFFF);
                 else
                     _out.Write((byte)4);
                 WriteBVarChar(names[i]);
@@ -434,16 +530,11 @@ namespace SqlServer
                     _out.Write((byte)4);
                     _out.Write((int)value);
                 }
-                else if (value is byte[])
-                {
-                    _out.Write((ushort)((byte[])value).Length);
-                    _out.Write((byte[])value);
-                }
                 else if (value == null)
                     _out.Write(ulong.MaxValue);
                 else
                 {
-                    byte[] data = Encoding.Unicode.GetBytes((string)value);
+                    byte[] data = value as byte[] ?? Encoding.Unicode.GetBytes((string)value);
                     _out.Write((ulong)data.Length);
                     if (data.Length > 0)
                     {
