@@ -16,7 +16,7 @@ namespace Tests.DataAccess
             string path = NPOIOperationsTests.TempFile(".xls");
             var created = new NPOIOperations();
             created.CreateNewInstance(path);
-            created.CreateSheet("S", null);
+            created.CreateSheet("S", new System.Data.DataTable());
             created.SaveAs(path);
             var opened = new NPOIOperations();
             opened.CreateInstance(path);

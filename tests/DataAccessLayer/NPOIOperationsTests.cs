@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using DataAccessLayer.ExcelOperations;
 using NPOI.SS.UserModel;
 using Xunit;
@@ -35,7 +38,7 @@ namespace Tests.DataAccess
         {
             var excel = new NPOIOperations();
             Assert.Equal(ReturnDataType.success, excel.CreateNewInstance(TempFile(extension))._return);
-            excel.CreateSheet("Liste", null);
+            excel.CreateSheet("Liste", new DataTable());
             Assert.Equal(ReturnDataType.success, excel.WriteCellData("Liste", new CellType(CellDataType.text, 0, 0, "A1", "Parça")) ._return);
             excel.WriteCellData("Liste", new CellType(CellDataType.number, 0, 1, "B1", 4.5));
             excel.WriteCellData("Liste", new CellType(CellDataType.list, 1, 0, "A2", new[] { "CD", "CM" }));
@@ -46,7 +49,7 @@ namespace Tests.DataAccess
             Assert.Equal(600, excel.GetRowHeight("Liste", 0));
             excel.CloneRowStyleFrom("Liste", 2, 5);
             excel.AddHyperlink("Liste", @"C:\Belgeler\a b.pdf", 4, 0);
-            Assert.NotNull(excel.AddImage("Liste", MakePicture(), 6, 1, 2, 2));
+            Assert.NotNull(excel.AddHyperlink("Liste", "resim.pdf", excel.AddImage("Liste", MakePicture(), 6, 1, 2, 2)));
             string saved = TempFile(extension);
             Assert.Equal(ReturnDataType.success, excel.SaveAs(saved)._return);
             excel.Exit();
@@ -63,6 +66,52 @@ namespace Tests.DataAccess
             Assert.Equal(FillPattern.SolidForeground, sheet.GetRow(5).GetCell(0).CellStyle.FillPattern);
             Assert.Equal("C%3A%2FBelgeler%2Fa%2520b.pdf", sheet.GetRow(4).GetCell(0).Hyperlink.Address);
             Assert.Single(sheet.Workbook.GetAllPictures());
+            Assert.Equal("resim.pdf", sheet.GetRow(6).GetCell(1).Hyperlink.Address);
+        }
+
+        [Theory]
+        [InlineData(".xls")]
+        [InlineData(".xlsx")]
+        public void TableIsWrittenAndReadBack(string extension)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Ad");
+            table.Columns.Add("Adet");
+            table.Rows.Add("Vida", "4");
+            table.Rows.Add("Somun", "");
+            var excel = new NPOIOperations();
+            excel.CreateNewInstance(TempFile(extension));
+            Assert.Equal(ReturnDataType.success, excel.CreateSheet("Liste", table)._return);
+            excel.CreateSheet("Sayfa2", new DataTable());
+            Assert.Equal(ReturnDataType.success, excel.WriteMultipleSheetsData(new Dictionary<string, DataTable> { { "Sayfa2", table } })._return);
+            var cells = new Dictionary<string, List<CellType>> { { "Sayfa2", new List<CellType> { new CellType(CellDataType.number, 2, 1, "B3", 2.0) } } };
+            Assert.Equal(ReturnDataType.success, excel.WriteMultipleSheetsData(cells)._return);
+            Assert.Equal(ReturnDataType.success, excel.RenameSheet(1, "Kopya")._return);
+            Assert.Equal(ReturnDataType.error, excel.RenameSheet(1, "Liste")._return);
+            string saved = TempFile(extension);
+            excel.SaveAs(saved);
+            excel.Exit();
+
+            var read = new NPOIOperations();
+            read.CreateInstance(saved);
+            DataTable first = read.ReadFirstSheet();
+            Assert.Equal(new[] { "Ad", "Adet" }, first.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new object[] { "Somun", "" }, first.Rows[1].ItemArray);
+            Assert.Equal(new object[] { "Somun", "2" }, read.ReadSheet(1).Rows[1].ItemArray);
+            Assert.Single(read.ReadFirstNSheets(1));
+            Assert.Equal(2, read.ReadAllSheets().Count);
+            Assert.Equal("2", read.ReadRangeOfSheets(1, 2).Single().Rows[1]["Adet"]);
+            Assert.Equal(new object[] { "Vida", "4" }, read.ReadRow("Liste", 1).Select(c => c._data));
+            Assert.Equal(new[] { "Adet", "4", "2", "" }, read.ReadColumnRange("Kopya", 1, 0, 3));
+            Assert.Equal(2.0, read.GetCellValue("Kopya", 2, 1));
+            CellType found = read.FindInSheet("Liste", "SOM");
+            Assert.Equal(new[] { 2, 0 }, new[] { found._rowIndex, found._columnIndex });
+            Assert.Null(read.FindInSheet("Liste", "Pul"));
+            Assert.Equal(0, read.GetBaseMappingRow("Liste", new[] { "somun", "adet", "Pul" }));
+            Assert.Equal(-1, read.GetBaseMappingRow("Liste", new[] { "Pul" }));
+            CellType used = read.GetUsedRangeInfo("Liste");
+            Assert.Equal(new[] { 0, 0, 3, 2 }, new[] { used._rowIndex, used._columnIndex, used._rowCount, used._columnCount });
+            read.Exit();
         }
 
         [Fact]
@@ -92,7 +141,7 @@ namespace Tests.DataAccess
 
             var excel = new NPOIOperations();
             excel.CreateNewInstance(TempFile(".xls"));
-            excel.CreateSheet("Liste", null);
+            excel.CreateSheet("Liste", new DataTable());
             var unknownSheet = excel.WriteCellData("Yok", new CellType(CellDataType.text, 0, 0, "A1", "x"));
             Assert.Equal(ReturnDataType.error, unknownSheet._return);
             Assert.Contains("Sayfa:Yok", unknownSheet._message);

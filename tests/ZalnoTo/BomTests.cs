@@ -112,8 +112,9 @@ namespace Tests.ZalnoTo
             var table = new System.Data.DataTable();
             table.Columns.Add("Adet");
             table.Columns.Add("Yok");
+            string template = Path.Combine(Path.GetDirectoryName(_zalnoTo.Location), "Data", "ZalnoTo", "ZalnoTo.XLS");
             var excel = new NetOfficeOperations();
-            excel.CreateInstance(Path.Combine(Path.GetDirectoryName(_zalnoTo.Location), "Data", "ZalnoTo", "ZalnoTo.XLS"));
+            excel.CreateInstance(template);
             int row = 0;
 
             Assert.Null(ExcelHelper.GetColumnMapping(excel, table, DataHelper.BOM._sheetName, true, ref row));
@@ -121,6 +122,15 @@ namespace Tests.ZalnoTo
             Assert.Equal(3, row);
             Assert.False(ExcelHelper.WriteCellTypeList(new List<CellType> { new CellType(CellDataType.text, 1, 0, "x") }, excel, DataHelper.BOM._sheetName));
             excel.Exit();
+
+            // NPOIOperations picks its workbook by a lower-case extension and counts from zero.
+            string copy = Path.Combine(_folder, "sablon.xls");
+            File.Copy(template, copy);
+            var npoi = new NPOIOperations();
+            npoi.CreateInstance(copy);
+            Assert.Equal(new Dictionary<int, int> { { 0, 5 } }, ExcelHelper.GetColumnMapping(npoi, table, DataHelper.BOM._sheetName, false, ref row));
+            Assert.Equal(2, row);
+            npoi.Exit();
         }
 
         [Fact]

@@ -122,9 +122,23 @@ namespace DataAccessLayer.ExcelOperations
 			return new ReturnType() { _return = ReturnDataType.success };
 		}
 
+		/// <summary>
+		/// Gives the cell's value as a double, string or bool (a formula gives its cached result),
+		/// or null when the sheet, row or cell is missing or the cell is blank.
+		/// </summary>
 		public object GetCellValue(string sheetName, int rowIndex, int columnIndex)
 		{
-			return null;
+			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			ICell cell = workbook?.GetSheet(sheetName)?.GetRow(rowIndex)?.GetCell(columnIndex);
+			if (cell == null) return null;
+
+			switch (cell.CellType == NPOI.SS.UserModel.CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
+			{
+				case NPOI.SS.UserModel.CellType.Numeric: return cell.NumericCellValue;
+				case NPOI.SS.UserModel.CellType.String: return cell.StringCellValue;
+				case NPOI.SS.UserModel.CellType.Boolean: return cell.BooleanCellValue;
+				default: return null;
+			}
 		}
 
 		public ReturnType ChangeVisibility(bool isVisible)
@@ -146,19 +160,57 @@ namespace DataAccessLayer.ExcelOperations
 			return new ReturnType() { _return = ReturnDataType.success };
 		}
 
+		/// <summary>
+		/// Reads sheet 0, or returns null when there is no workbook or it has no sheets.
+		/// </summary>
 		public System.Data.DataTable ReadFirstSheet()
 		{
-			return null;
+			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			if (workbook == null || workbook.NumberOfSheets == 0) return null;
+
+			return ReadSheet(0);
 		}
 
+		/// <summary>
+		/// Takes the sheet by zero-based int index or by name. The first row of the used area gives
+		/// the column names and each later row a DataRow of strings, "" for an empty cell. An empty
+		/// header cell makes the result null.
+		/// </summary>
 		public System.Data.DataTable ReadSheet(object sheetIndex)
 		{
-			return null;
+			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			string sheetName = sheetIndex is int index ? workbook.GetSheetName(index) : sheetIndex.ToString();
+			CellType used = GetUsedRangeInfo(sheetName);
+
+			System.Data.DataTable dt = new System.Data.DataTable();
+			for (int j = used._columnIndex; j < used._columnIndex + used._columnCount; j++)
+			{
+				object value = GetCellValue(sheetName, used._rowIndex, j);
+				if (value == null) return null;
+				dt.Columns.Add(value.ToString());
+			}
+
+			for (int i = used._rowIndex + 1; i < used._rowIndex + used._rowCount; i++)
+			{
+				System.Data.DataRow drNew = dt.NewRow();
+				for (int j = 0; j < used._columnCount; j++)
+				{
+					object value = GetCellValue(sheetName, i, used._columnIndex + j);
+					drNew[j] = value != null ? value.ToString() : string.Empty;
+				}
+				dt.Rows.Add(drNew);
+			}
+
+			return dt;
 		}
 
+		/// <summary>
+		/// Reads every sheet; if any sheet gives null, the list comes back empty.
+		/// </summary>
 		public List<System.Data.DataTable> ReadAllSheets()
 		{
-			return new List<System.Data.DataTable>();
+			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			return ReadRangeOfSheets(0, workbook.NumberOfSheets);
 		}
 
 		public List<System.Data.DataTable> ReadFirstNSheets(int number)
@@ -166,39 +218,117 @@ namespace DataAccessLayer.ExcelOperations
 			return ReadRangeOfSheets(0, number);
 		}
 
+		/// <summary>
+		/// Reads the sheets from zero-based startingIndex up to, but not including, lastIndex, so
+		/// that ReadFirstNSheets(n) gives n sheets; sheets past the last are skipped. If any sheet
+		/// gives null, the list comes back empty.
+		/// </summary>
 		public List<System.Data.DataTable> ReadRangeOfSheets(int startingIndex, int lastIndex)
 		{
-			return new List<System.Data.DataTable>();
+			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			List<System.Data.DataTable> aList = new List<System.Data.DataTable>();
+			for (int i = startingIndex; i < lastIndex && i < workbook.NumberOfSheets; i++)
+			{
+				System.Data.DataTable data = ReadSheet(i);
+				if (data == null) return new List<System.Data.DataTable>();
+				aList.Add(data);
+			}
+
+			return aList;
 		}
 
+		/// <summary>
+		/// Gives the column's text from firstRowIndex to lastRowIndex inclusive, "" for an empty cell.
+		/// </summary>
 		public List<string> ReadColumnRange(string sheetName, int columnIndex, int firstRowIndex, int lastRowIndex)
 		{
-			return new List<string>();
+			List<string> list = new List<string>();
+			for (int i = firstRowIndex; i <= lastRowIndex; i++)
+			{
+				object value = GetCellValue(sheetName, i, columnIndex);
+				list.Add(value != null ? value.ToString() : "");
+			}
+
+			return list;
 		}
 
+		/// <summary>
+		/// Gives one text CellType for each column of the sheet's used area, holding the cell's
+		/// value or "" when it is empty. An unknown sheet gives an empty list.
+		/// </summary>
 		public List<CellType> ReadRow(string sheetName, int rowIndex)
 		{
-			return null;
+			CellType used = GetUsedRangeInfo(sheetName);
+			if (used == null) return new List<CellType>();
+
+			List<CellType> drNew = new List<CellType>();
+			for (int j = used._columnIndex; j < used._columnIndex + used._columnCount; j++)
+			{
+				drNew.Add(new CellType(CellDataType.text, rowIndex, j, null, GetCellValue(sheetName, rowIndex, j) ?? string.Empty));
+			}
+
+			return drNew;
 		}
 
+		/// <summary>
+		/// Writes each sheet's cells through WriteSheetData and stops at the first error.
+		/// </summary>
 		public ReturnType WriteMultipleSheetsData(Dictionary<string, List<CellType>> data)
 		{
+			foreach (var dt in data)
+			{
+				ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+				if (rt._return == ReturnDataType.error) return rt;
+			}
+
 			return new ReturnType() { _return = ReturnDataType.success };
 		}
 
+		/// <summary>
+		/// Writes each sheet's table through WriteSheetData and stops at the first error.
+		/// </summary>
 		public ReturnType WriteMultipleSheetsData(Dictionary<string, System.Data.DataTable> data)
 		{
+			foreach (var dt in data)
+			{
+				ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+				if (rt._return == ReturnDataType.error) return rt;
+			}
+
 			return new ReturnType() { _return = ReturnDataType.success };
 		}
 
+		/// <summary>
+		/// Writes each cell through WriteCellData and returns the first error; cells after it are
+		/// not written.
+		/// </summary>
 		public ReturnType WriteSheetData(string sheetName, List<CellType> data)
 		{
+			foreach (CellType cell in data)
+			{
+				ReturnType returnType = WriteCellData(sheetName, cell);
+				if (returnType._return == ReturnDataType.error) return returnType;
+			}
+
 			return new ReturnType() { _return = ReturnDataType.success };
 		}
 
+		/// <summary>
+		/// Writes the column names into row 0 and each DataRow below them, every value as text.
+		/// </summary>
 		public ReturnType WriteSheetData(string sheetName, System.Data.DataTable data)
 		{
-			return new ReturnType() { _return = ReturnDataType.success };
+			List<CellType> cells = new List<CellType>();
+			for (int column = 0; column < data.Columns.Count; column++)
+			{
+				cells.Add(new CellType(CellDataType.text, 0, column, null, data.Columns[column].ColumnName));
+				for (int row = 0; row < data.Rows.Count; row++)
+				{
+					cells.Add(new CellType(CellDataType.text, row + 1, column, null, data.Rows[row][column].ToString()));
+				}
+			}
+
+			return WriteSheetData(sheetName, cells);
 		}
 
 		/// <summary>
@@ -743,9 +873,16 @@ namespace DataAccessLayer.ExcelOperations
 			return null;
 		}
 
+		/// <summary>
+		/// The shape is the picture that AddImage returns. NPOI pictures hold no links, so the link
+		/// goes through the cell overload onto the cell under the picture's top left corner, and
+		/// that cell's link is returned.
+		/// </summary>
 		public object AddHyperlink(string sheetName, string url, object shape)
 		{
-			return null;
+			IPicture picture = (IPicture)shape;
+			AddHyperlink(sheetName, url, picture.ClientAnchor.Row1, picture.ClientAnchor.Col1);
+			return picture.Sheet.GetRow(picture.ClientAnchor.Row1).GetCell(picture.ClientAnchor.Col1).Hyperlink;
 		}
 
 		/// <summary>
@@ -770,24 +907,95 @@ namespace DataAccessLayer.ExcelOperations
 			catch { }
 		}
 
+		/// <summary>
+		/// Searches the used area row by row, as Excel's Find does, for the first cell whose text
+		/// contains the value, ignoring case. Returns its position, or null when no cell matches or
+		/// the sheet is unknown.
+		/// </summary>
 		public CellType FindInSheet(string sheetName, string value)
 		{
+			CellType used = GetUsedRangeInfo(sheetName);
+			if (used == null) return null;
+
+			for (int i = used._rowIndex; i < used._rowIndex + used._rowCount; i++)
+			{
+				for (int j = used._columnIndex; j < used._columnIndex + used._columnCount; j++)
+				{
+					object cell = GetCellValue(sheetName, i, j);
+					if (cell != null && cell.ToString().IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0)
+					{
+						return new CellType(CellDataType.text, i, j, null, string.Empty);
+					}
+				}
+			}
+
 			return null;
 		}
 
+		/// <summary>
+		/// Gives the zero-based sheet at index the new name. A bad index or a name that is taken
+		/// comes back as an error.
+		/// </summary>
 		public ReturnType RenameSheet(int index, string newName)
 		{
-			return new ReturnType();
+			try
+			{
+				if (_workbook != null) _workbook.SetSheetName(index, newName);
+				if (_workbookX != null) _workbookX.SetSheetName(index, newName);
+			}
+			catch (Exception ex)
+			{
+				string msg = "Exception: " + ex.Message + Environment.NewLine + "Özel mesaj: Sayfa ismi değiştirilirken bir hata oluştu.";
+				return new ReturnType() { _message = msg, _return = ReturnDataType.error };
+			}
+
+			return new ReturnType() { _return = ReturnDataType.success };
 		}
 
+		/// <summary>
+		/// Gives the smallest row among the filters that FindInSheet finds, or -1 when none is
+		/// found, since row 0 is a real row here.
+		/// </summary>
 		public int GetBaseMappingRow(string sheetName, string[] filters)
 		{
-			return 0;
+			int mappingRow = -1;
+			foreach (string filter in filters)
+			{
+				CellType cell = FindInSheet(sheetName, filter);
+				if (cell != null && (mappingRow < 0 || cell._rowIndex < mappingRow)) mappingRow = cell._rowIndex;
+			}
+
+			return mappingRow;
 		}
 
+		/// <summary>
+		/// Gives the first row and column of the area that holds rows and cells, with its row and
+		/// column counts; an empty sheet gives row 0, column 0 and counts of 1, as Excel's A1. An
+		/// unknown sheet gives null.
+		/// </summary>
 		public CellType GetUsedRangeInfo(string sheetName)
 		{
-			return null;
+			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			ISheet sheet = workbook?.GetSheet(sheetName);
+			if (sheet == null) return null;
+
+			int firstColumn = -1;
+			int lastColumn = -1;
+			for (int i = sheet.FirstRowNum; i <= sheet.LastRowNum; i++)
+			{
+				IRow row = sheet.GetRow(i);
+				if (row == null || row.FirstCellNum < 0) continue;
+				if (firstColumn < 0 || row.FirstCellNum < firstColumn) firstColumn = row.FirstCellNum;
+				if (row.LastCellNum - 1 > lastColumn) lastColumn = row.LastCellNum - 1;
+			}
+
+			return new CellType()
+			{
+				_rowIndex = sheet.FirstRowNum,
+				_rowCount = sheet.LastRowNum - sheet.FirstRowNum + 1,
+				_columnIndex = Math.Max(firstColumn, 0),
+				_columnCount = Math.Max(lastColumn - firstColumn + 1, 1)
+			};
 		}
 	}
 }
