@@ -42,6 +42,10 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		private XSSFWorkbook _workbookX;
 		/// <summary>
+		/// Whichever of the two workbooks is open, or null.
+		/// </summary>
+		private IWorkbook _openWorkbook => _workbook != null ? (IWorkbook)_workbook : _workbookX;
+		/// <summary>
 		/// Opens an existing file read-only and parses it into the workbook that matches its
 		/// extension. The extension test uses ordinal string equality, so ".XLS" matches neither
 		/// branch; then both workbooks stay null, the call still succeeds and registers this
@@ -128,7 +132,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public object GetCellValue(string sheetName, int rowIndex, int columnIndex)
 		{
-			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			IWorkbook workbook = _openWorkbook;
 			ICell cell = workbook?.GetSheet(sheetName)?.GetRow(rowIndex)?.GetCell(columnIndex);
 			if (cell == null) return null;
 
@@ -165,7 +169,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public System.Data.DataTable ReadFirstSheet()
 		{
-			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			IWorkbook workbook = _openWorkbook;
 			if (workbook == null || workbook.NumberOfSheets == 0) return null;
 
 			return ReadSheet(0);
@@ -178,7 +182,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public System.Data.DataTable ReadSheet(object sheetIndex)
 		{
-			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			IWorkbook workbook = _openWorkbook;
 			string sheetName = sheetIndex is int index ? workbook.GetSheetName(index) : sheetIndex.ToString();
 			CellType used = GetUsedRangeInfo(sheetName);
 
@@ -209,7 +213,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public List<System.Data.DataTable> ReadAllSheets()
 		{
-			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			IWorkbook workbook = _openWorkbook;
 			return ReadRangeOfSheets(0, workbook.NumberOfSheets);
 		}
 
@@ -225,7 +229,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public List<System.Data.DataTable> ReadRangeOfSheets(int startingIndex, int lastIndex)
 		{
-			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			IWorkbook workbook = _openWorkbook;
 			List<System.Data.DataTable> aList = new List<System.Data.DataTable>();
 			for (int i = startingIndex; i < lastIndex && i < workbook.NumberOfSheets; i++)
 			{
@@ -771,7 +775,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public object AddImage(string sheetName, string imagePath, int row, int column, int rowSize, int columnSize)
 		{
-			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			IWorkbook workbook = _openWorkbook;
 			if (workbook == null) return null;
 
 			ISheet sheet = workbook.GetSheet(sheetName);
@@ -975,7 +979,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public CellType GetUsedRangeInfo(string sheetName)
 		{
-			IWorkbook workbook = _workbook != null ? (IWorkbook)_workbook : _workbookX;
+			IWorkbook workbook = _openWorkbook;
 			ISheet sheet = workbook?.GetSheet(sheetName);
 			if (sheet == null) return null;
 

@@ -275,23 +275,8 @@ namespace DataAccessLayer.PowerPointOperations
         }
         public ReturnType SaveAsAndClose(string path)
         {
-            if (_application != null && _presentation != null)
-            {
-                try
-                {
-                    _presentation.SaveAs(path);
-                    _presentation = null;
-                    _application.Quit();
-                    _application = null;
-                    return new ReturnType();
-                }
-                catch (Exception ex)
-                {
-                    return new ReturnType(ex.Message, ReturnDataType.error);
-                }
-            }
-            else
-                return new ReturnType("Application instance is null", ReturnDataType.error);
+            ReturnType result = SaveAs(path);
+            return result._return == ReturnDataType.error ? result : Close(false);
         }
         public ReturnType Close()
         {
