@@ -37,17 +37,20 @@ namespace Tests.DataAccess
         public void NewWorkbookIsWrittenAndReadBack(string extension)
         {
             var excel = new NPOIOperations();
-            Assert.Equal(ReturnDataType.success, excel.CreateNewInstance(TempFile(extension))._return);
+            Assert.Equal(ReturnDataType.success, excel.CreateNewInstance(TempFile(extension.ToUpperInvariant()))._return);
             excel.CreateSheet("Liste", new DataTable());
             Assert.Equal(ReturnDataType.success, excel.WriteCellData("Liste", new CellType(CellDataType.text, 0, 0, "A1", "Parça")) ._return);
             excel.WriteCellData("Liste", new CellType(CellDataType.number, 0, 1, "B1", 4.5));
             excel.WriteCellData("Liste", new CellType(CellDataType.list, 1, 0, "A2", new[] { "CD", "CM" }));
-            excel.SetCellColor("Liste", 2, 0, Color.Red);
+            excel.WriteCellData("Liste", new CellType(CellDataType.text, 8, 0, "A9", "düz"));
+            excel.SetCellColor("Liste", 2, 0, Color.FromArgb(255, 0, 0));
             excel.SetCellAlignment("Liste", 2, 1, (int)HorizontalAlignment.Right, (int)VerticalAlignment.Top);
             excel.AddMergedRegion("Liste", 3, 3, 0, 2);
             excel.SetRowHeight("Liste", 0, 600);
             Assert.Equal(600, excel.GetRowHeight("Liste", 0));
             excel.CloneRowStyleFrom("Liste", 2, 5);
+            excel.SetCellColor("Liste", 7, 3, Color.Yellow);
+            excel.CloneRowStyleFrom("Liste", 7, 9);
             excel.AddHyperlink("Liste", @"C:\Belgeler\a b.pdf", 4, 0);
             Assert.NotNull(excel.AddHyperlink("Liste", "resim.pdf", excel.AddImage("Liste", MakePicture(), 6, 1, 2, 2)));
             string saved = TempFile(extension);
@@ -59,12 +62,15 @@ namespace Tests.DataAccess
             Assert.Equal(4.5, sheet.GetRow(0).GetCell(1).NumericCellValue);
             Assert.Equal("CD", sheet.GetRow(1).GetCell(0).StringCellValue);
             Assert.Single(sheet.GetDataValidations());
+            Assert.Equal(HorizontalAlignment.General, sheet.GetRow(8).GetCell(0).CellStyle.Alignment);
             Assert.Equal(FillPattern.SolidForeground, sheet.GetRow(2).GetCell(0).CellStyle.FillPattern);
+            if (extension == ".xls") Assert.Equal(IndexedColors.Red.Index, sheet.GetRow(2).GetCell(0).CellStyle.FillForegroundColor);
             Assert.Equal(HorizontalAlignment.Right, sheet.GetRow(2).GetCell(1).CellStyle.Alignment);
             Assert.Equal("A4:C4", sheet.GetMergedRegion(0).FormatAsString());
             Assert.Equal(600, sheet.GetRow(0).Height);
             Assert.Equal(FillPattern.SolidForeground, sheet.GetRow(5).GetCell(0).CellStyle.FillPattern);
-            Assert.Equal("C%3A%2FBelgeler%2Fa%2520b.pdf", sheet.GetRow(4).GetCell(0).Hyperlink.Address);
+            Assert.Equal(FillPattern.SolidForeground, sheet.GetRow(9).GetCell(3).CellStyle.FillPattern);
+            Assert.Equal("C%3A%2FBelgeler%2Fa%20b.pdf", sheet.GetRow(4).GetCell(0).Hyperlink.Address);
             Assert.Single(sheet.Workbook.GetAllPictures());
             Assert.Equal("resim.pdf", sheet.GetRow(6).GetCell(1).Hyperlink.Address);
         }

@@ -123,11 +123,9 @@ namespace Tests.ZalnoTo
             Assert.False(ExcelHelper.WriteCellTypeList(new List<CellType> { new CellType(CellDataType.text, 1, 0, "x") }, excel, DataHelper.BOM._sheetName));
             excel.Exit();
 
-            // NPOIOperations picks its workbook by a lower-case extension and counts from zero.
-            string copy = Path.Combine(_folder, "sablon.xls");
-            File.Copy(template, copy);
+            // NPOIOperations counts from zero.
             var npoi = new NPOIOperations();
-            npoi.CreateInstance(copy);
+            npoi.CreateInstance(template);
             Assert.Equal(new Dictionary<int, int> { { 0, 5 } }, ExcelHelper.GetColumnMapping(npoi, table, DataHelper.BOM._sheetName, false, ref row));
             Assert.Equal(2, row);
             npoi.Exit();

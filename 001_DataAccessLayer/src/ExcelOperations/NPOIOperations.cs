@@ -47,11 +47,10 @@ namespace DataAccessLayer.ExcelOperations
 		private IWorkbook _openWorkbook => _workbook != null ? (IWorkbook)_workbook : _workbookX;
 		/// <summary>
 		/// Opens an existing file read-only and parses it into the workbook that matches its
-		/// extension. The extension test uses ordinal string equality, so ".XLS" matches neither
-		/// branch; then both workbooks stay null, the call still succeeds and registers this
-		/// instance, and later edits do nothing. A missing file or unreadable content throws, and
-		/// the call returns an error holding the exception message plus a fixed message; in that
-		/// case the instance is not added to the shared list.
+		/// extension, ignoring case. With any other extension both workbooks stay null, the call
+		/// still succeeds and registers this instance, and later edits do nothing. A missing file
+		/// or unreadable content throws, and the call returns an error holding the exception
+		/// message plus a fixed message; in that case the instance is not added to the shared list.
 		/// </summary>
 		public ReturnType CreateInstance(string filePath)
 		{
@@ -65,11 +64,11 @@ namespace DataAccessLayer.ExcelOperations
 				// it gets closed.
 				_readStream = new FileStream(@_filePath, FileMode.Open, FileAccess.Read);
 
-				if (fileExtension == ".xls")
+				if (fileExtension.Equals(".xls", StringComparison.OrdinalIgnoreCase))
 				{
 					_workbook = new HSSFWorkbook(_readStream, true);
 				}
-				else if (fileExtension == ".xlsx")
+				else if (fileExtension.Equals(".xlsx", StringComparison.OrdinalIgnoreCase))
 				{
 					_workbookX = new XSSFWorkbook(_readStream);
 				}
@@ -103,11 +102,11 @@ namespace DataAccessLayer.ExcelOperations
 
 			try
 			{
-				if (fileExtension == ".xls")
+				if (fileExtension.Equals(".xls", StringComparison.OrdinalIgnoreCase))
 				{
 					_workbook = new HSSFWorkbook();
 				}
-				else if (fileExtension == ".xlsx")
+				else if (fileExtension.Equals(".xlsx", StringComparison.OrdinalIgnoreCase))
 				{
 					_workbookX = new XSSFWorkbook();
 				}
@@ -413,9 +412,8 @@ namespace DataAccessLayer.ExcelOperations
 				//hücreye ilkini set edecek
 				cell.SetCellValue(list[0]);
 
-				// The cell's current style object is changed in place rather than replaced, so the
-				// centring also appears on every other cell that shares that style.
-				HSSFCellStyle style = (HSSFCellStyle)cell.CellStyle;
+				HSSFCellStyle style = (HSSFCellStyle)_workbook.CreateCellStyle();
+				style.CloneStyleFrom(cell.CellStyle);
 				style.Alignment = HorizontalAlignment.Center;
 				style.VerticalAlignment = VerticalAlignment.Center;
 
@@ -441,7 +439,8 @@ namespace DataAccessLayer.ExcelOperations
 				//hücreye ilkini set edecek
 				cell.SetCellValue(list[0]);
 
-				XSSFCellStyle style = (XSSFCellStyle)cell.CellStyle;
+				XSSFCellStyle style = (XSSFCellStyle)_workbookX.CreateCellStyle();
+				style.CloneStyleFrom(cell.CellStyle);
 				style.Alignment = HorizontalAlignment.Center;
 				style.VerticalAlignment = VerticalAlignment.Center;
 
@@ -614,9 +613,9 @@ namespace DataAccessLayer.ExcelOperations
 		/// Gives the cell a new style with a solid fill and centred alignment, replacing its
 		/// earlier style, so a previous SetCellAlignment is lost; each call adds one more style to
 		/// the workbook. For .xls only five System.Drawing colours are mapped, and any other colour
-		/// keeps the new style's default fill colour. Matching uses Color's == operator, which also
-		/// compares how the colour was created, so Color.FromArgb(255, 0, 0) does not match
-		/// Color.Red. For .xlsx the colour's RGB value is used directly.
+		/// keeps the new style's default fill colour. Colours are matched by their ARGB value, so
+		/// Color.FromArgb(255, 0, 0) matches Color.Red. For .xlsx the colour's RGB value is used
+		/// directly.
 		/// </summary>
 		public void SetCellColor(string sheetName, int row, int column, System.Drawing.Color c)
 		{
@@ -628,11 +627,11 @@ namespace DataAccessLayer.ExcelOperations
 
 				HSSFCellStyle cellStyle = (HSSFCellStyle)_workbook.CreateCellStyle();
 
-				if (c == System.Drawing.Color.Red) cellStyle.FillForegroundColor = IndexedColors.Red.Index;
-				if (c == System.Drawing.Color.Green) cellStyle.FillForegroundColor = IndexedColors.Green.Index;
-				if (c == System.Drawing.Color.Yellow) cellStyle.FillForegroundColor = IndexedColors.Yellow.Index;
-				if (c == System.Drawing.Color.Gray) cellStyle.FillForegroundColor = IndexedColors.Grey50Percent.Index;
-				if (c == System.Drawing.Color.LightGray) cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+				if (c.ToArgb() == System.Drawing.Color.Red.ToArgb()) cellStyle.FillForegroundColor = IndexedColors.Red.Index;
+				if (c.ToArgb() == System.Drawing.Color.Green.ToArgb()) cellStyle.FillForegroundColor = IndexedColors.Green.Index;
+				if (c.ToArgb() == System.Drawing.Color.Yellow.ToArgb()) cellStyle.FillForegroundColor = IndexedColors.Yellow.Index;
+				if (c.ToArgb() == System.Drawing.Color.Gray.ToArgb()) cellStyle.FillForegroundColor = IndexedColors.Grey50Percent.Index;
+				if (c.ToArgb() == System.Drawing.Color.LightGray.ToArgb()) cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
 
 				cellStyle.FillPattern = FillPattern.SolidForeground;
 				cellStyle.Alignment = HorizontalAlignment.Center;
@@ -720,8 +719,7 @@ namespace DataAccessLayer.ExcelOperations
 		/// <summary>
 		/// Points each target cell at the same style object as the matching source cell, creating
 		/// the target row and cells as needed; cell values are not copied. A missing source row
-		/// makes the method return at once. Because the style object is shared, later in-place
-		/// edits of it, such as those from AddComboList, show on both rows.
+		/// makes the method return at once.
 		/// </summary>
 		public void CloneRowStyleFrom(string sheetName, int fromRow, int toRow)
 		{
@@ -733,7 +731,7 @@ namespace DataAccessLayer.ExcelOperations
 				IRow to = sheet.GetRow(toRow);
 				if (to == null) to = sheet.CreateRow(toRow);
 
-				for (int i = 0; i < from.Cells.Count; i++)
+				for (int i = 0; i < from.LastCellNum; i++)
 				{
 					ICell cell = from.GetCell(i);
 
@@ -754,7 +752,7 @@ namespace DataAccessLayer.ExcelOperations
 				IRow to = sheet.GetRow(toRow);
 				if (to == null) to = sheet.CreateRow(toRow);
 
-				for (int i = 0; i < from.Cells.Count; i++)
+				for (int i = 0; i < from.LastCellNum; i++)
 				{
 					ICell cell = from.GetCell(i);
 
@@ -839,15 +837,13 @@ namespace DataAccessLayer.ExcelOperations
 		}
 
 		/// <summary>
-		/// Turns backslashes into forward slashes and spaces into %20, then stores
-		/// Uri.EscapeDataString of that result as the address of a file-type link. The cell is
-		/// created if needed, but its value is left as it was. The method returns null for both
-		/// formats.
+		/// Turns backslashes into forward slashes, then stores Uri.EscapeDataString of that
+		/// result as the address of a file-type link. The cell is created if needed, but its value
+		/// is left as it was. The method returns null for both formats.
 		/// </summary>
 		public object AddHyperlink(string sheetName, string url, int row, int column)
 		{
 			url = url.Replace("\\", "/");
-			url = url.Replace(" ", "%20");
 
 			if (_workbook != null)
 			{
