@@ -13,7 +13,7 @@ namespace Tests.HizliModelleme
         static string AktapFolder()
         {
             var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            return Path.Combine(bin.Parent.Parent.Parent.Parent.FullName, "002_AKTAP", "bin", bin.Parent.Name, bin.Name);
+            return Path.Combine(bin.Parent.Parent.Parent.Parent.FullName, "AKTAP", "bin", bin.Parent.Name, bin.Name);
         }
 
         [Fact]
