@@ -43,8 +43,7 @@ namespace HizliModelleme.Helpers
             if (moduleWindow.cmbItem.SelectedValue == null)
                 return string.Empty;
             var itemName = Path.GetFileNameWithoutExtension(moduleWindow.cmbItem.SelectedValue.ToString());
-            var itemFolder = Path.Combine(Path.Combine(assemblySourceFolder, groupFolder), itemName);
-            return itemFolder;
+            return Path.Combine(Path.Combine(assemblySourceFolder, groupFolder), itemName);
         }
 
         internal static string GetAppDataFilePath(string fileName)
