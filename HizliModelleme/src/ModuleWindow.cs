@@ -100,7 +100,7 @@ namespace HizliModelleme
         }
 
         // Tıklanan eğitim dokümanını açar.
-        public void btn_Click(object sender, EventArgs e)
+        public void btnDocument_Click(object sender, EventArgs e)
         {
             var path = Path.Combine(TypesHelper.GetItemFolder(this), ((Button)sender).Text);
             try

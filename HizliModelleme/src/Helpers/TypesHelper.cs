@@ -225,7 +225,7 @@ namespace HizliModelleme.Helpers
                 btn.Height = 30;
                 btn.Width = moduleWindow.pnlDocuments.Width - 25;
                 btn.Location = new Point(0, nextTop);
-                btn.Click += moduleWindow.btn_Click;
+                btn.Click += moduleWindow.btnDocument_Click;
                 btn.Cursor = Cursors.Hand;
                 btn.Font = new Font(btn.Font.FontFamily, btn.Font.Size, FontStyle.Regular);
                 moduleWindow.pnlDocuments.Controls.Add(btn);
