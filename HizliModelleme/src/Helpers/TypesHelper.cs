@@ -218,7 +218,7 @@ namespace HizliModelleme.Helpers
             foreach (var doc in docs)
             {
                 var btn = new Button();
-                btn.Name = "btnDoocuments_" + moduleWindow.pnlDocuments.Controls.Count;
+                btn.Name = "btnDocuments_" + moduleWindow.pnlDocuments.Controls.Count;
                 btn.Text = Path.GetFileName(doc);
                 btn.FlatStyle = FlatStyle.Flat;
                 btn.BackColor = Color.White;
