@@ -43,8 +43,7 @@ namespace HizliModelleme.Helpers
             if (moduleWindow.cmbItem.SelectedValue == null)
                 return string.Empty;
             var itemName = Path.GetFileNameWithoutExtension(moduleWindow.cmbItem.SelectedValue.ToString());
-            var itemFolder = Path.Combine(Path.Combine(assemblySourceFolder, groupFolder), itemName);
-            return itemFolder;
+            return Path.Combine(Path.Combine(assemblySourceFolder, groupFolder), itemName);
         }
 
         internal static string GetAppDataFilePath(string fileName)
@@ -219,14 +218,14 @@ namespace HizliModelleme.Helpers
             foreach (var doc in docs)
             {
                 var btn = new Button();
-                btn.Name = "btnDoocuments_" + moduleWindow.pnlDocuments.Controls.Count;
+                btn.Name = "btnDocuments_" + moduleWindow.pnlDocuments.Controls.Count;
                 btn.Text = Path.GetFileName(doc);
                 btn.FlatStyle = FlatStyle.Flat;
                 btn.BackColor = Color.White;
                 btn.Height = 30;
                 btn.Width = moduleWindow.pnlDocuments.Width - 25;
                 btn.Location = new Point(0, nextTop);
-                btn.Click += moduleWindow.btn_Click;
+                btn.Click += moduleWindow.btnDocument_Click;
                 btn.Cursor = Cursors.Hand;
                 btn.Font = new Font(btn.Font.FontFamily, btn.Font.Size, FontStyle.Regular);
                 moduleWindow.pnlDocuments.Controls.Add(btn);
