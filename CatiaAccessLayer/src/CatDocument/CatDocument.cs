@@ -365,7 +365,7 @@ namespace CatiaAccessLayer.CatDocument
         {
             try
             {
-                string partTypeStr = "Part"; ;
+                string partTypeStr = "Part";
                 Product newProduct = target.Products.AddNewComponent(ref partTypeStr, ref partNumber);
 
                 if (!(newProduct.ReferenceProduct.Parent is PartDocument))

@@ -75,7 +75,7 @@ namespace CatiaAccessLayer.CatInstance
             {
                 try
                 {
-                    _applicationInstance = new CATIAGetter().GetCATIA() as Application; ;
+                    _applicationInstance = new CATIAGetter().GetCATIA() as Application;
                 }
                 catch  { }
             }
