@@ -34,7 +34,7 @@ namespace CatiaAccessLayer
                 object[] array = new object[12];
                 for (int i = 0; i < group.CountExplicit(); i++)
                 {
-                    Product product = group.ItemExplicit((object)(i + 1)) as Product;
+                    Product product = group.ItemExplicit(i + 1) as Product;
                     product.Position.GetComponents(array);
                     array[9] = x;
                     array[10] = y;
@@ -56,7 +56,7 @@ namespace CatiaAccessLayer
                 object[] array = { 1.0, 0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0 };
                 for (int i = 0; i < group.CountExplicit(); i++)
                 {
-                    Product product = group.ItemExplicit((object)(i + 1)) as Product;
+                    Product product = group.ItemExplicit(i + 1) as Product;
                     array[9] = x;
                     array[10] = y;
                     array[11] = z;

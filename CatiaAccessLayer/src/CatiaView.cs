@@ -64,7 +64,7 @@ namespace CatiaAccessLayer
 
             try
             {
-                object index = (ViewType)((int)type + 1);
+                object index = (int)type + 1;
                 Camera3D camera3D = doc.Cameras.Item(index) as Camera3D;
                 (window.ActiveViewer as Viewer3D).Viewpoint3D = camera3D.Viewpoint3D;
             }

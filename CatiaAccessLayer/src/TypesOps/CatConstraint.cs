@@ -117,7 +117,7 @@ namespace CatiaAccessLayer.TypesOps
             {
                 var partColl = part.Application.ActiveDocument.Selection;
                 partColl.Clear();
-                partColl.Add((AnyObject)part);
+                partColl.Add(part);
                 var selectedPart = partColl.Item(1).Value as Product;
 
                 if (part.Name == selectedPart.Name)
