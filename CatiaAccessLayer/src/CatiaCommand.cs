@@ -118,9 +118,9 @@ namespace CatiaAccessLayer
         }
         public static bool DefineInWorkObject(AnyObject itemToBeDefined)
         {
-            var mainWindow = itemToBeDefined.Application.ActiveDocument.Selection;
-            mainWindow.Clear();
-            mainWindow.Add(itemToBeDefined);
+            var sel = itemToBeDefined.Application.ActiveDocument.Selection;
+            sel.Clear();
+            sel.Add(itemToBeDefined);
 
             return RunCommand(_DefineInWorkObject) && CatiaWindowHandler.DefineContextualLinks();
         }

@@ -321,8 +321,8 @@ namespace CatiaAccessLayer.CatDocument
 
             try
             {
-                string strUrn = "Part";
-                return app.Documents.Add(ref strUrn) as PartDocument;
+                string documentType = "Part";
+                return app.Documents.Add(ref documentType) as PartDocument;
             }
             catch (Exception ex)
             {
@@ -346,8 +346,8 @@ namespace CatiaAccessLayer.CatDocument
 
             try
             {
-                string strUrn = "Product";
-                return app.Documents.Add(ref strUrn) as ProductDocument;
+                string documentType = "Product";
+                return app.Documents.Add(ref documentType) as ProductDocument;
             }
             catch (Exception)
             {
@@ -458,8 +458,8 @@ namespace CatiaAccessLayer.CatDocument
 
             string path = Path.GetDirectoryName(product.Application.ActiveDocument.FullName);
             string fileName = product.PartNumber;
-            string nextExtension = CatDocument.IsPartDocument(product) ? ".CATPart" : ".CATProduct";
-            fileName = Path.Combine(path, fileName + nextExtension);
+            string extension = CatDocument.IsPartDocument(product) ? ".CATPart" : ".CATProduct";
+            fileName = Path.Combine(path, fileName + extension);
 
             return OpenNewDocument(fileName, keepLink) != null;
         }
@@ -505,7 +505,7 @@ namespace CatiaAccessLayer.CatDocument
         {
             bool result = true;
 
-            Products Products = target.Product.Products;
+            Products products = target.Product.Products;
 
             try
             {
@@ -514,11 +514,11 @@ namespace CatiaAccessLayer.CatDocument
 
                 if ((sourcePart = source as PartDocument) != null)
                 {
-                    Products.AddComponent(sourcePart.Product);
+                    products.AddComponent(sourcePart.Product);
                 }
                 else if ((sourceProduct = source as ProductDocument) != null)
                 {
-                    Products.AddComponent(sourceProduct.Product);
+                    products.AddComponent(sourceProduct.Product);
                 }
                 else
                 {
@@ -749,8 +749,8 @@ namespace CatiaAccessLayer.CatDocument
             int count = app.Documents.Count;
             for (int i = 1; i <= count; i++)
             {
-                object obj = count - i + 1;
-                Document doc = app.Documents.Item(ref obj);
+                object index = count - i + 1;
+                Document doc = app.Documents.Item(ref index);
                 if (doc != null)
                 {
                     try

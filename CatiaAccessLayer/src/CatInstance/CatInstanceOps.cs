@@ -31,7 +31,7 @@ namespace CatiaAccessLayer.CatInstance
 
             try
             {
-                var coll = partDocument.Selection;
+                var selection = partDocument.Selection;
 
                 string factoryType = "InstanceFactory";
                 var factory = partDocument.Part.GetCustomerFactory(ref factoryType) as InstanceFactory;
@@ -49,7 +49,7 @@ namespace CatiaAccessLayer.CatInstance
                         }
 
                         string name = pcopyInput._inputName;
-                        factory.PutInputData(ref name, coll.Item(1).Value);
+                        factory.PutInputData(ref name, selection.Item(1).Value);
                     }
 
                     factory.Instantiate();
@@ -108,12 +108,12 @@ namespace CatiaAccessLayer.CatInstance
             try
             {
                 var settingController = CatInstanceApp._applicationInstance.SettingControllers;
-                string str = controller.ToString();
+                string controllerName = controller.ToString();
                 if (controller == CatiaSettings.Controller.DrawingImportSettingCtrl)
                 {
-                    settingController.Item(ref str);
+                    settingController.Item(ref controllerName);
                 }
-                Logger.LogInfo("Ayarlar uygulandı. Controller: " + str);
+                Logger.LogInfo("Ayarlar uygulandı. Controller: " + controllerName);
 
                 Logger.LogInfo("Ayarlar başarıyla uygulandı");
 

@@ -115,10 +115,10 @@ namespace CatiaAccessLayer.TypesOps
         {
             if (part.Name == part.PartNumber)
             {
-                var partColl = part.Application.ActiveDocument.Selection;
-                partColl.Clear();
-                partColl.Add(part);
-                var selectedPart = partColl.Item(1).Value as Product;
+                var selection = part.Application.ActiveDocument.Selection;
+                selection.Clear();
+                selection.Add(part);
+                var selectedPart = selection.Item(1).Value as Product;
 
                 if (part.Name == selectedPart.Name)
                 {
