@@ -171,8 +171,7 @@ namespace CatiaAccessLayer
                 }
                 else if (t == typeof(string))
                 {
-                    string paramValue = (string)value;
-                    parameters.CreateString(parameterName, paramValue);
+                    parameters.CreateString(parameterName, (string)value);
 
                 }
                 else
@@ -223,10 +222,9 @@ namespace CatiaAccessLayer
                 return null;
             }
 
-            string pname = parameterName;
             try
             {
-                return parameters.Item(pname);
+                return parameters.Item(parameterName);
             }
             catch (Exception ex)
             {
@@ -248,10 +246,9 @@ namespace CatiaAccessLayer
                 return;
             }
 
-            string pname = parameterName;
             try
             {
-                param = parameters.Item(pname);
+                param = parameters.Item(parameterName);
             }
             catch { }
         }
@@ -353,7 +350,6 @@ namespace CatiaAccessLayer
 
             try
             {
-                object pname = parameterName;
                 if (parameters.Item(parameterName).ValueAsString() != strValue)
                 {
                     parameters.Item(parameterName).ValuateFromString(strValue);
