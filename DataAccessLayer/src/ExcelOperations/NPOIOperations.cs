@@ -539,14 +539,14 @@ namespace DataAccessLayer.ExcelOperations
 				{
 					using (FileStream outputStream = new FileStream(@filePath, FileMode.Create, FileAccess.Write))
 					{
-						_workbook.Write((Stream)outputStream);
+						_workbook.Write(outputStream);
 					}
 				}
 				if (_workbookX != null)
 				{
 					using (FileStream outputStream = new FileStream(@filePath, FileMode.Create, FileAccess.Write))
 					{
-						_workbookX.Write((Stream)outputStream);
+						_workbookX.Write(outputStream);
 					}
 				}
 
@@ -828,13 +828,13 @@ namespace DataAccessLayer.ExcelOperations
 			int destHeight = (int)(sourceHeight * nPercent);
 
 			Bitmap b = new Bitmap(destWidth, destHeight);
-			Graphics g = Graphics.FromImage((System.Drawing.Image)b);
+			Graphics g = Graphics.FromImage(b);
 			g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
 			g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
 			g.Dispose();
 
-			return (System.Drawing.Image)b;
+			return b;
 		}
 
 		/// <summary>

@@ -790,7 +790,7 @@ namespace DataAccessLayer.ExcelOperations
             {
                 if (_application != null && _workBook != null)
                 {
-                    var workSheet = (_workBook.Worksheets[(object)sheetName] as Excel.Worksheet);
+                    var workSheet = (_workBook.Worksheets[sheetName] as Excel.Worksheet);
                     var cell = workSheet.UsedRange.Find(value);
                     if (cell != null)
                     {
