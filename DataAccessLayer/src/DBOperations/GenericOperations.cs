@@ -380,8 +380,7 @@ namespace DataAccessLayer.DBOperations
         /// <returns>Column Names As List</returns>
         public List<string> GetTableColumns(string tableName)
         {
-            List<string> result = GetTable(tableName).Columns.Cast<DataColumn>().Select(item => item.ColumnName).ToList();
-            return result;
+            return GetTable(tableName).Columns.Cast<DataColumn>().Select(item => item.ColumnName).ToList();
         }
 
         /// <summary>
@@ -397,8 +396,7 @@ namespace DataAccessLayer.DBOperations
             DataTable tempDataTable = _dataLayer.ExecuteDataTable();
             if (tempDataTable != null && tempDataTable.Rows != null && tempDataTable.Rows.Count > 0)
             {
-                var list = tempDataTable.Rows.Cast<DataRow>().ToList().Select(item => item[0].ToString()).ToArray();
-                return list;
+                return tempDataTable.Rows.Cast<DataRow>().ToList().Select(item => item[0].ToString()).ToArray();
             }
             else
                 return new string[] { };
@@ -414,8 +412,7 @@ namespace DataAccessLayer.DBOperations
             DataTable tempDataTable = GetTableWithQuery(query);
             if (tempDataTable != null && tempDataTable.Rows != null && tempDataTable.Rows.Count > 0)
             {
-                var list = tempDataTable.Rows.Cast<DataRow>().ToList().Select(item => item[0].ToString()).ToArray();
-                return list;
+                return tempDataTable.Rows.Cast<DataRow>().ToList().Select(item => item[0].ToString()).ToArray();
             }
             else
                 return new string[] { };
@@ -427,8 +424,7 @@ namespace DataAccessLayer.DBOperations
             DataTable tempDataTable = _dataLayer.ExecuteDataTable();
             if (tempDataTable != null && tempDataTable.Rows != null && tempDataTable.Rows.Count > 0)
             {
-                var list = tempDataTable.Rows.Cast<DataRow>().ToList().Select(item => item[0].ToString()).ToArray();
-                return list;
+                return tempDataTable.Rows.Cast<DataRow>().ToList().Select(item => item[0].ToString()).ToArray();
             }
             else
                 return new string[] { };

@@ -454,10 +454,6 @@ namespace DataAccessLayer.ExcelOperations
 
         private void AddCombobox(Excel.Worksheet workSheet, Excel.Range range, string[] data)
         {
-            int excelCellPositionX = Convert.ToInt32(range.Left);
-            int excelCellPositionY = Convert.ToInt32(range.Top);
-            int cellWidth = Convert.ToInt32(range.Width);
-            int cellHeight = Convert.ToInt32(range.Height);
             range.Validation.Delete();
             range.Validation.Add(Excel.Enums.XlDVType.xlValidateList, Excel.Enums.XlDVAlertStyle.xlValidAlertInformation,
                 Excel.Enums.XlFormatConditionOperator.xlBetween, string.Join(",", data));
@@ -493,8 +489,7 @@ namespace DataAccessLayer.ExcelOperations
         {
             Excel.Range cell1 = workSheet.Cells[firstRow, firstColumn];
             Excel.Range cell2 = workSheet.Cells[lastRow, lastColumn];
-            Excel.Range cell = workSheet.Range(cell1, cell2);
-            return cell;
+            return workSheet.Range(cell1, cell2);
         }
 
         public ReturnType CreateSheet(string sheetName, DataTable data)
@@ -894,7 +889,6 @@ namespace DataAccessLayer.ExcelOperations
             Logger.SetStatusVisibility(true);
             if (_application != null && _workBook != null)
             {
-                List<string> aList = new List<string>();
                 try
                 {
                     Logger.UpdatePercentage(0);

@@ -35,8 +35,7 @@ namespace DataAccessLayer.PowerPointOperations
             {
                 try
                 {
-                    var _slideLayout = _presentation.SlideMaster.CustomLayouts[1];
-                    _presentation.Slides.AddSlide(_presentation.Slides.Count + 1, _slideLayout);
+                    _presentation.Slides.AddSlide(_presentation.Slides.Count + 1, _presentation.SlideMaster.CustomLayouts[1]);
                     return new ReturnType();
                 }
                 catch (Exception ex)
