@@ -19,14 +19,14 @@ namespace DataAccessLayer
         {
             string sysFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PRIRINOR");
             string moduleName = Path.GetFileNameWithoutExtension(assembly.Location);
-            string machineTxtFilePath = Path.Combine(sysFolder, moduleName);
+            string moduleFolder = Path.Combine(sysFolder, moduleName);
 
-            if (!Directory.Exists(machineTxtFilePath))
+            if (!Directory.Exists(moduleFolder))
             {
-                Directory.CreateDirectory(machineTxtFilePath);
+                Directory.CreateDirectory(moduleFolder);
             }
 
-            return machineTxtFilePath;
+            return moduleFolder;
         }
         public static string GetAssemblySourceFile(Assembly assembly, string extension)
         {

@@ -43,10 +43,10 @@ namespace DataAccessLayer
                 var fieldInfo = typeof(Extensions).GetField(item.Replace(".", ""));
                 if (fieldInfo != null)
                 {
-                    var test = fieldInfo.GetCustomAttribute(typeof(ExplanatoryAttribute)) as ExplanatoryAttribute;
-                    if (test != null)
+                    var attribute = fieldInfo.GetCustomAttribute(typeof(ExplanatoryAttribute)) as ExplanatoryAttribute;
+                    if (attribute != null)
                     {
-                        target += (target == "" ? "" : "|") + test.Explanatory + "|*" + item;
+                        target += (target == "" ? "" : "|") + attribute.Explanatory + "|*" + item;
                     }
                 }
             }

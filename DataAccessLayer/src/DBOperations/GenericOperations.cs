@@ -211,14 +211,14 @@ namespace DataAccessLayer.DBOperations
         {
             string query = "SELECT ";
             string order = "";
-            string selectClouseFindColoumn = "*";
+            string allColumns = "*";
             foreach (var item in columnNames)
             {
                 query = query + order + "[" + item + "]";
-                selectClouseFindColoumn = string.Empty;
+                allColumns = string.Empty;
                 order = ",";
             }
-            query = query + selectClouseFindColoumn + " FROM " + tableName;
+            query = query + allColumns + " FROM " + tableName;
             order = " WHERE ";
             foreach (var item in condition ?? new string[] { })
             {

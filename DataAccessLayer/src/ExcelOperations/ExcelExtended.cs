@@ -132,10 +132,10 @@ namespace DataAccessLayer.ExcelOperations
                         properties[bind.Path.Path] = hyperCol.Header.ToString();
                 }
 
-                System.Windows.Controls.DataGridTemplateColumn tempCol = column as System.Windows.Controls.DataGridTemplateColumn;
-                if (tempCol != null)
+                System.Windows.Controls.DataGridTemplateColumn templateCol = column as System.Windows.Controls.DataGridTemplateColumn;
+                if (templateCol != null)
                 {
-                    var template = tempCol.CellTemplate;
+                    var template = templateCol.CellTemplate;
                     if (template != null && template.HasContent)
                     {
 
@@ -144,7 +144,7 @@ namespace DataAccessLayer.ExcelOperations
                         {
                             System.Windows.Data.BindingExpression bind = txtBlock.GetBindingExpression(TextBlock.TextProperty);
                             if (bind != null)
-                                properties[bind.ParentBinding.Path.Path] = tempCol.Header.ToString();
+                                properties[bind.ParentBinding.Path.Path] = templateCol.Header.ToString();
                         }
 
                     }

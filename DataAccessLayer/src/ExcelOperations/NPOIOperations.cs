@@ -265,13 +265,13 @@ namespace DataAccessLayer.ExcelOperations
 			CellType used = GetUsedRangeInfo(sheetName);
 			if (used == null) return new List<CellType>();
 
-			List<CellType> drNew = new List<CellType>();
+			List<CellType> cells = new List<CellType>();
 			for (int j = used._columnIndex; j < used._columnIndex + used._columnCount; j++)
 			{
-				drNew.Add(new CellType(CellDataType.text, rowIndex, j, null, GetCellValue(sheetName, rowIndex, j) ?? string.Empty));
+				cells.Add(new CellType(CellDataType.text, rowIndex, j, null, GetCellValue(sheetName, rowIndex, j) ?? string.Empty));
 			}
 
-			return drNew;
+			return cells;
 		}
 
 		/// <summary>

@@ -224,7 +224,7 @@ namespace DataAccessLayer.ExcelOperations
 
             Excel.Worksheet workSheet = _workBook.Worksheets[sheetName] as Excel.Worksheet;
 
-            List<CellType> drNew = new List<CellType>();
+            List<CellType> cells = new List<CellType>();
             for (int j = 1; j <= workSheet.UsedRange.Rows[rowIndex].Cells.Count; j++)
             {
                 var cell = workSheet.UsedRange.Cells[rowIndex, j];
@@ -233,10 +233,10 @@ namespace DataAccessLayer.ExcelOperations
                 ct._columnIndex = cell.Column;
                 ct._dataType = CellDataType.text;
                 ct._data = cell.Value2 != null ? cell.Value2 : string.Empty;
-                drNew.Add(ct);
+                cells.Add(ct);
             }
 
-            return drNew;
+            return cells;
         }
 
         public ReturnType WriteMultipleSheetsData(Dictionary<string,List<CellType>> data)
@@ -955,8 +955,8 @@ namespace DataAccessLayer.ExcelOperations
             {
                 try
                 {
-                    Excel.Worksheet lastWs = (_workBook.Worksheets[index] as Excel.Worksheet);
-                    lastWs.Name = newName;
+                    Excel.Worksheet sheet = (_workBook.Worksheets[index] as Excel.Worksheet);
+                    sheet.Name = newName;
                     return new ReturnType();
                 }
                 catch (Exception e)
