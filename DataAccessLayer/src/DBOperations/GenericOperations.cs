@@ -120,22 +120,22 @@ namespace DataAccessLayer.DBOperations
         public DataTable GetTableDistinct(string tableName, string distinctValue, string[] condition, string[] sort)
         {
             string query = "Select DISTINCT " + distinctValue + " From [" + tableName + "]";
-            string order = " WHERE ";
+            string separator = " WHERE ";
             if (condition != null)
                 foreach (var item in condition)
                 {
-                    query = query + order + item;
-                    order = " AND ";
+                    query = query + separator + item;
+                    separator = " AND ";
                 }
-            order = "";
+            separator = "";
             if (sort != null)
             {
                 if (sort.Length > 0)
                     query += " ORDER BY ";
                 foreach (var item in sort)
                 {
-                    query = query + order + item;
-                    order = ",";
+                    query = query + separator + item;
+                    separator = ",";
                 }
             }
             return GetTableWithQuery(query);
@@ -210,28 +210,28 @@ namespace DataAccessLayer.DBOperations
         private string GenerateQuery(string tableName, string[] columnNames, string[] condition, string[] sort)
         {
             string query = "SELECT ";
-            string order = "";
+            string separator = "";
             string allColumns = "*";
             foreach (var item in columnNames)
             {
-                query = query + order + "[" + item + "]";
+                query = query + separator + "[" + item + "]";
                 allColumns = string.Empty;
-                order = ",";
+                separator = ",";
             }
             query = query + allColumns + " FROM " + tableName;
-            order = " WHERE ";
+            separator = " WHERE ";
             foreach (var item in condition ?? new string[] { })
             {
-                query = query + order + item;
-                order = " AND ";
+                query = query + separator + item;
+                separator = " AND ";
             }
             if (sort != null && sort.Length > 0)
                 query += " ORDER BY ";
-            order = "";
+            separator = "";
             foreach (var item in sort ?? new string[] { })
             {
-                query = query + order + "[" + item + "]";
-                order = ",";
+                query = query + separator + "[" + item + "]";
+                separator = ",";
             }
             return query;
         }
@@ -301,31 +301,31 @@ namespace DataAccessLayer.DBOperations
                 return false;
             }
             string query = "INSERT INTO " + tableName + " (";
-            string order = "";
+            string separator = "";
             foreach (var item in columnNames)
             {
-                query = query + order + "[" + item + "]";
-                order = ",";
+                query = query + separator + "[" + item + "]";
+                separator = ",";
             }
             query = query + ") VALUES (";
-            order = "";
+            separator = "";
             int index = 0;
             foreach (var item in values)
             {
                 if (item == null || string.IsNullOrEmpty(item.ToString()))
                 {
-                    query = query + order + "'" + string.Empty + "'";
+                    query = query + separator + "'" + string.Empty + "'";
                 }
                 else if (parameters != null && parameters.Keys.Any(key => "@" + key.TrimStart('@') == item.ToString()))
                 {
-                    query = query + order + item.ToString();
+                    query = query + separator + item.ToString();
                 }
                 else
                 {
-                    query = query + order + "@_value" + index;
+                    query = query + separator + "@_value" + index;
                     _dataLayer.AddParameter("_value" + index, item.ToString());
                 }
-                order = ",";
+                separator = ",";
                 index++;
             }
             query = query + ")";
@@ -352,11 +352,11 @@ namespace DataAccessLayer.DBOperations
                 return false;
             }
             string query = "CREATE TABLE " + tableName + " (";
-            string order = " ";
+            string separator = " ";
             foreach (var item in columnNames)
             {
-                query = query + order + "'" + item + "' TEXT";
-                order = ",";
+                query = query + separator + "'" + item + "' TEXT";
+                separator = ",";
             }
             query = query + ")";
             _dataLayer.Sql = query;
