@@ -279,9 +279,9 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public ReturnType WriteMultipleSheetsData(Dictionary<string, List<CellType>> data)
 		{
-			foreach (var dt in data)
+			foreach (var sheet in data)
 			{
-				ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+				ReturnType rt = WriteSheetData(sheet.Key, sheet.Value);
 				if (rt._return == ReturnDataType.error) return rt;
 			}
 
@@ -293,9 +293,9 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public ReturnType WriteMultipleSheetsData(Dictionary<string, System.Data.DataTable> data)
 		{
-			foreach (var dt in data)
+			foreach (var sheet in data)
 			{
-				ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+				ReturnType rt = WriteSheetData(sheet.Key, sheet.Value);
 				if (rt._return == ReturnDataType.error) return rt;
 			}
 

@@ -241,9 +241,9 @@ namespace DataAccessLayer.ExcelOperations
 
         public ReturnType WriteMultipleSheetsData(Dictionary<string,List<CellType>> data)
         {
-            foreach (var dt in data)
+            foreach (var sheet in data)
             {
-                ReturnType rt =  WriteSheetData(dt.Key, dt.Value);
+                ReturnType rt =  WriteSheetData(sheet.Key, sheet.Value);
                 if (rt._return == ReturnDataType.error)
                 {
                     return rt;
@@ -255,9 +255,9 @@ namespace DataAccessLayer.ExcelOperations
 
         public ReturnType WriteMultipleSheetsData(Dictionary<string, DataTable> data)
         {
-            foreach (var dt in data)
+            foreach (var sheet in data)
             {
-                ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+                ReturnType rt = WriteSheetData(sheet.Key, sheet.Value);
                 if (rt._return == ReturnDataType.error)
                 {
                     return rt;
