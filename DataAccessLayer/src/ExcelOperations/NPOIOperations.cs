@@ -230,15 +230,15 @@ namespace DataAccessLayer.ExcelOperations
 		public List<System.Data.DataTable> ReadRangeOfSheets(int startingIndex, int lastIndex)
 		{
 			IWorkbook workbook = _openWorkbook;
-			List<System.Data.DataTable> aList = new List<System.Data.DataTable>();
+			List<System.Data.DataTable> tables = new List<System.Data.DataTable>();
 			for (int i = startingIndex; i < lastIndex && i < workbook.NumberOfSheets; i++)
 			{
 				System.Data.DataTable data = ReadSheet(i);
 				if (data == null) return new List<System.Data.DataTable>();
-				aList.Add(data);
+				tables.Add(data);
 			}
 
-			return aList;
+			return tables;
 		}
 
 		/// <summary>

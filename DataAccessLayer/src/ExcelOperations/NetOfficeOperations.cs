@@ -152,13 +152,13 @@ namespace DataAccessLayer.ExcelOperations
 
         public List<DataTable> ReadAllSheets()
         {
-            List<DataTable> aList = new List<DataTable>();
+            List<DataTable> tables = new List<DataTable>();
             foreach (Excel.Worksheet workSheet in _workBook.Worksheets)
             {
                 DataTable data = ReadSheet(workSheet.Name);
                 if (data != null)
                 {
-                    aList.Add(data);
+                    tables.Add(data);
                 }
                 else
                 {
@@ -166,7 +166,7 @@ namespace DataAccessLayer.ExcelOperations
                 }
             }
 
-            return aList;
+            return tables;
         }
 
         public List<DataTable> ReadFirstNSheets(int number)
@@ -176,13 +176,13 @@ namespace DataAccessLayer.ExcelOperations
 
         public List<DataTable> ReadRangeOfSheets(int startingIndex,int lastIndex)
         {
-            List<DataTable> aList = new List<DataTable>();
+            List<DataTable> tables = new List<DataTable>();
             for (int i = startingIndex; i <= lastIndex && i <= _workBook.Worksheets.Count; i++)
             {
                 DataTable data = ReadSheet(i);
                 if (data != null)
                 {
-                    aList.Add(data);
+                    tables.Add(data);
                 }
                 else
                 {
@@ -190,7 +190,7 @@ namespace DataAccessLayer.ExcelOperations
                 }
             }
 
-            return aList;
+            return tables;
         }
 
         public List<string> ReadColumnRange(string sheetName, int columnIndex, int firstRowIndex,
@@ -832,19 +832,19 @@ namespace DataAccessLayer.ExcelOperations
         {
             if (_application != null && _workBook != null)
             {
-                List<string> aList = new List<string>();
+                List<string> names = new List<string>();
                 try
                 {
                     foreach (Excel.Worksheet sheet in _workBook.Worksheets)
                     {
-                        aList.Add(sheet.Name);
+                        names.Add(sheet.Name);
                     }
                 }
                 catch
                 {
                     return new List<string>().ToArray();
                 }
-                return aList.ToArray();
+                return names.ToArray();
             }
 
             return new List<string>().ToArray();
