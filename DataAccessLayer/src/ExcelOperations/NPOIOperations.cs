@@ -230,15 +230,15 @@ namespace DataAccessLayer.ExcelOperations
 		public List<System.Data.DataTable> ReadRangeOfSheets(int startingIndex, int lastIndex)
 		{
 			IWorkbook workbook = _openWorkbook;
-			List<System.Data.DataTable> aList = new List<System.Data.DataTable>();
+			List<System.Data.DataTable> tables = new List<System.Data.DataTable>();
 			for (int i = startingIndex; i < lastIndex && i < workbook.NumberOfSheets; i++)
 			{
 				System.Data.DataTable data = ReadSheet(i);
 				if (data == null) return new List<System.Data.DataTable>();
-				aList.Add(data);
+				tables.Add(data);
 			}
 
-			return aList;
+			return tables;
 		}
 
 		/// <summary>
@@ -265,13 +265,13 @@ namespace DataAccessLayer.ExcelOperations
 			CellType used = GetUsedRangeInfo(sheetName);
 			if (used == null) return new List<CellType>();
 
-			List<CellType> drNew = new List<CellType>();
+			List<CellType> cells = new List<CellType>();
 			for (int j = used._columnIndex; j < used._columnIndex + used._columnCount; j++)
 			{
-				drNew.Add(new CellType(CellDataType.text, rowIndex, j, null, GetCellValue(sheetName, rowIndex, j) ?? string.Empty));
+				cells.Add(new CellType(CellDataType.text, rowIndex, j, null, GetCellValue(sheetName, rowIndex, j) ?? string.Empty));
 			}
 
-			return drNew;
+			return cells;
 		}
 
 		/// <summary>
@@ -279,9 +279,9 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public ReturnType WriteMultipleSheetsData(Dictionary<string, List<CellType>> data)
 		{
-			foreach (var dt in data)
+			foreach (var sheet in data)
 			{
-				ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+				ReturnType rt = WriteSheetData(sheet.Key, sheet.Value);
 				if (rt._return == ReturnDataType.error) return rt;
 			}
 
@@ -293,9 +293,9 @@ namespace DataAccessLayer.ExcelOperations
 		/// </summary>
 		public ReturnType WriteMultipleSheetsData(Dictionary<string, System.Data.DataTable> data)
 		{
-			foreach (var dt in data)
+			foreach (var sheet in data)
 			{
-				ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+				ReturnType rt = WriteSheetData(sheet.Key, sheet.Value);
 				if (rt._return == ReturnDataType.error) return rt;
 			}
 
@@ -539,14 +539,14 @@ namespace DataAccessLayer.ExcelOperations
 				{
 					using (FileStream outputStream = new FileStream(@filePath, FileMode.Create, FileAccess.Write))
 					{
-						_workbook.Write((Stream)outputStream);
+						_workbook.Write(outputStream);
 					}
 				}
 				if (_workbookX != null)
 				{
 					using (FileStream outputStream = new FileStream(@filePath, FileMode.Create, FileAccess.Write))
 					{
-						_workbookX.Write((Stream)outputStream);
+						_workbookX.Write(outputStream);
 					}
 				}
 
@@ -828,13 +828,13 @@ namespace DataAccessLayer.ExcelOperations
 			int destHeight = (int)(sourceHeight * nPercent);
 
 			Bitmap b = new Bitmap(destWidth, destHeight);
-			Graphics g = Graphics.FromImage((System.Drawing.Image)b);
+			Graphics g = Graphics.FromImage(b);
 			g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
 			g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
 			g.Dispose();
 
-			return (System.Drawing.Image)b;
+			return b;
 		}
 
 		/// <summary>

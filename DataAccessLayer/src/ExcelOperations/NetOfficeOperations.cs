@@ -152,13 +152,13 @@ namespace DataAccessLayer.ExcelOperations
 
         public List<DataTable> ReadAllSheets()
         {
-            List<DataTable> aList = new List<DataTable>();
+            List<DataTable> tables = new List<DataTable>();
             foreach (Excel.Worksheet workSheet in _workBook.Worksheets)
             {
                 DataTable data = ReadSheet(workSheet.Name);
                 if (data != null)
                 {
-                    aList.Add(data);
+                    tables.Add(data);
                 }
                 else
                 {
@@ -166,7 +166,7 @@ namespace DataAccessLayer.ExcelOperations
                 }
             }
 
-            return aList;
+            return tables;
         }
 
         public List<DataTable> ReadFirstNSheets(int number)
@@ -176,13 +176,13 @@ namespace DataAccessLayer.ExcelOperations
 
         public List<DataTable> ReadRangeOfSheets(int startingIndex,int lastIndex)
         {
-            List<DataTable> aList = new List<DataTable>();
+            List<DataTable> tables = new List<DataTable>();
             for (int i = startingIndex; i <= lastIndex && i <= _workBook.Worksheets.Count; i++)
             {
                 DataTable data = ReadSheet(i);
                 if (data != null)
                 {
-                    aList.Add(data);
+                    tables.Add(data);
                 }
                 else
                 {
@@ -190,7 +190,7 @@ namespace DataAccessLayer.ExcelOperations
                 }
             }
 
-            return aList;
+            return tables;
         }
 
         public List<string> ReadColumnRange(string sheetName, int columnIndex, int firstRowIndex,
@@ -224,7 +224,7 @@ namespace DataAccessLayer.ExcelOperations
 
             Excel.Worksheet workSheet = _workBook.Worksheets[sheetName] as Excel.Worksheet;
 
-            List<CellType> drNew = new List<CellType>();
+            List<CellType> cells = new List<CellType>();
             for (int j = 1; j <= workSheet.UsedRange.Rows[rowIndex].Cells.Count; j++)
             {
                 var cell = workSheet.UsedRange.Cells[rowIndex, j];
@@ -233,17 +233,17 @@ namespace DataAccessLayer.ExcelOperations
                 ct._columnIndex = cell.Column;
                 ct._dataType = CellDataType.text;
                 ct._data = cell.Value2 != null ? cell.Value2 : string.Empty;
-                drNew.Add(ct);
+                cells.Add(ct);
             }
 
-            return drNew;
+            return cells;
         }
 
         public ReturnType WriteMultipleSheetsData(Dictionary<string,List<CellType>> data)
         {
-            foreach (var dt in data)
+            foreach (var sheet in data)
             {
-                ReturnType rt =  WriteSheetData(dt.Key, dt.Value);
+                ReturnType rt =  WriteSheetData(sheet.Key, sheet.Value);
                 if (rt._return == ReturnDataType.error)
                 {
                     return rt;
@@ -255,9 +255,9 @@ namespace DataAccessLayer.ExcelOperations
 
         public ReturnType WriteMultipleSheetsData(Dictionary<string, DataTable> data)
         {
-            foreach (var dt in data)
+            foreach (var sheet in data)
             {
-                ReturnType rt = WriteSheetData(dt.Key, dt.Value);
+                ReturnType rt = WriteSheetData(sheet.Key, sheet.Value);
                 if (rt._return == ReturnDataType.error)
                 {
                     return rt;
@@ -454,10 +454,6 @@ namespace DataAccessLayer.ExcelOperations
 
         private void AddCombobox(Excel.Worksheet workSheet, Excel.Range range, string[] data)
         {
-            int excelCellPositionX = Convert.ToInt32(range.Left);
-            int excelCellPositionY = Convert.ToInt32(range.Top);
-            int cellWidth = Convert.ToInt32(range.Width);
-            int cellHeight = Convert.ToInt32(range.Height);
             range.Validation.Delete();
             range.Validation.Add(Excel.Enums.XlDVType.xlValidateList, Excel.Enums.XlDVAlertStyle.xlValidAlertInformation,
                 Excel.Enums.XlFormatConditionOperator.xlBetween, string.Join(",", data));
@@ -493,8 +489,7 @@ namespace DataAccessLayer.ExcelOperations
         {
             Excel.Range cell1 = workSheet.Cells[firstRow, firstColumn];
             Excel.Range cell2 = workSheet.Cells[lastRow, lastColumn];
-            Excel.Range cell = workSheet.Range(cell1, cell2);
-            return cell;
+            return workSheet.Range(cell1, cell2);
         }
 
         public ReturnType CreateSheet(string sheetName, DataTable data)
@@ -790,7 +785,7 @@ namespace DataAccessLayer.ExcelOperations
             {
                 if (_application != null && _workBook != null)
                 {
-                    var workSheet = (_workBook.Worksheets[(object)sheetName] as Excel.Worksheet);
+                    var workSheet = (_workBook.Worksheets[sheetName] as Excel.Worksheet);
                     var cell = workSheet.UsedRange.Find(value);
                     if (cell != null)
                     {
@@ -837,19 +832,19 @@ namespace DataAccessLayer.ExcelOperations
         {
             if (_application != null && _workBook != null)
             {
-                List<string> aList = new List<string>();
+                List<string> names = new List<string>();
                 try
                 {
                     foreach (Excel.Worksheet sheet in _workBook.Worksheets)
                     {
-                        aList.Add(sheet.Name);
+                        names.Add(sheet.Name);
                     }
                 }
                 catch
                 {
                     return new List<string>().ToArray();
                 }
-                return aList.ToArray();
+                return names.ToArray();
             }
 
             return new List<string>().ToArray();
@@ -894,7 +889,6 @@ namespace DataAccessLayer.ExcelOperations
             Logger.SetStatusVisibility(true);
             if (_application != null && _workBook != null)
             {
-                List<string> aList = new List<string>();
                 try
                 {
                     Logger.UpdatePercentage(0);
@@ -961,8 +955,8 @@ namespace DataAccessLayer.ExcelOperations
             {
                 try
                 {
-                    Excel.Worksheet lastWs = (_workBook.Worksheets[index] as Excel.Worksheet);
-                    lastWs.Name = newName;
+                    Excel.Worksheet sheet = (_workBook.Worksheets[index] as Excel.Worksheet);
+                    sheet.Name = newName;
                     return new ReturnType();
                 }
                 catch (Exception e)
