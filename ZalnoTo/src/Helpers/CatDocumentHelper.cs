@@ -275,8 +275,8 @@ namespace ZalnoTo.Helpers
             {
                 string partName = DataHelper.GetPartName(selectedPart);
 
-                string csvFilePath = string.Empty;
-                if (!DataExists(partName, assemblySourcePath, ref csvFilePath)) return string.Empty;
+                string partFilePath = string.Empty;
+                if (!DataExists(partName, assemblySourcePath, ref partFilePath)) return string.Empty;
 
                 string destinationFolder = Path.Combine(new string[] { appDataFolderPath, _partsDataFolderName });
                 if (Directory.Exists(destinationFolder))
@@ -303,8 +303,8 @@ namespace ZalnoTo.Helpers
 
                 try
                 {
-                    string destinationFile = Path.Combine(new string[] { destinationFolder, Path.GetFileName(csvFilePath) });
-                    File.Copy(csvFilePath, destinationFile);
+                    string destinationFile = Path.Combine(new string[] { destinationFolder, Path.GetFileName(partFilePath) });
+                    File.Copy(partFilePath, destinationFile);
                     return destinationFile;
                 }
                 catch (Exception ex)
@@ -341,13 +341,13 @@ namespace ZalnoTo.Helpers
                     return false;
                 }
 
-                string folderpath2 = Path.GetDirectoryName(parentProDoc.FullName);
+                string folderPath = Path.GetDirectoryName(parentProDoc.FullName);
                 string name = partDoc.Part.Name;
                 string extension = Path.GetExtension(partDoc.FullName);
-                string path2 = Path.Combine(folderpath2, name + extension);
+                string partPath = Path.Combine(folderPath, name + extension);
                 try
                 {
-                    partDoc.SaveAs(path2);
+                    partDoc.SaveAs(partPath);
                 }
                 catch (Exception ex)
                 {
@@ -451,8 +451,8 @@ namespace ZalnoTo.Helpers
             {
                 Logger.LogInfo("Montaj dosyaları kopyalanıyor");
                 string relativePathForSelectedItem = Path.Combine(_productsDataFolder, selectedItem);
-                string csvFilePath = string.Empty;
-                if (!DataExists(relativePathForSelectedItem, sourceFolder, ref csvFilePath)) return string.Empty;
+                string productFilePath = string.Empty;
+                if (!DataExists(relativePathForSelectedItem, sourceFolder, ref productFilePath)) return string.Empty;
 
                 string destinationFolder = Path.Combine(appDataFolder, selectedItem);
                 if (Directory.Exists(destinationFolder))
@@ -467,10 +467,10 @@ namespace ZalnoTo.Helpers
                         return string.Empty;
                     }
                 }
-                if (DirectoryOps.CopyDirectory(Path.GetDirectoryName(csvFilePath), destinationFolder))
+                if (DirectoryOps.CopyDirectory(Path.GetDirectoryName(productFilePath), destinationFolder))
                 {
                     Logger.LogInfo("Montaj dosyaları başarıyla kopyalandı");
-                    return Path.Combine(destinationFolder, Path.GetFileName(csvFilePath));
+                    return Path.Combine(destinationFolder, Path.GetFileName(productFilePath));
                 }
                 Logger.LogWarning("Montaj dosyaları kopyalanırken bir hata oluştu.");
                 return string.Empty;
