@@ -180,13 +180,13 @@ namespace ZalnoTo.Helpers
             {
                 foreach (Product subProduct in parentProduct.Products)
                 {
-                    string pn = subProduct.Name;
-                    Logger.LogInfo(pn + " kontrol ediliyor");
+                    string instanceName = subProduct.Name;
+                    Logger.LogInfo(instanceName + " kontrol ediliyor");
                     string problem = String.Empty;
                     List<ParameterType> parameterValues = new List<ParameterType>();
                     if (!IsPassedFilter(subProduct, isRequiredCheckOnly, ref parameterValues, ref problem))
                     {
-                        Logger.LogInfo(pn + " filtrelere uygun olmadığı için geçiliyor");
+                        Logger.LogInfo(instanceName + " filtrelere uygun olmadığı için geçiliyor");
                         continue;
                     }
                     if (subProduct.Products.Count > 0) GetPartsInProduct(subProduct, operationType, isRequiredCheckOnly);
@@ -198,12 +198,12 @@ namespace ZalnoTo.Helpers
                             Parameters subPars = CatiaParameter.GetParametersObject(subProduct);
                             if (CheckMaterialFilter(subPars, operationType))
                             {
-                                Logger.LogInfo(pn + " listeye ekleniyor");
+                                Logger.LogInfo(instanceName + " listeye ekleniyor");
                                 AssignRowValues(subPars, parameterValues, parcaNo);
                                 _partIndices.Add(parcaNo, _dtCatiaData.Rows.Count - 1);
                             }
                             else
-                                Logger.LogInfo(pn + " malzeme sınıfları uygun olmadığı için geçiliyor");
+                                Logger.LogInfo(instanceName + " malzeme sınıfları uygun olmadığı için geçiliyor");
                         }
 
                     }
@@ -509,7 +509,7 @@ namespace ZalnoTo.Helpers
 
                 var random = Numeric.GetRandomNumber(4d);
                 CatiaParameter.AddParameterWithCheck(newPro, "Index", random);
-                RenameParentAndSiblings(newDoc, newPro, random,namingScriptPath);
+                RenameParentAndChildren(newDoc, newPro, random,namingScriptPath);
                 if (!SaveDocument(newDoc, fileSaveFolder)) return null;
                 string newFilePath = newDoc.FullName;
                 newDoc.Close();
@@ -538,7 +538,7 @@ namespace ZalnoTo.Helpers
                 return true;
             }
 
-            private static void RenameParentAndSiblings(Document newDoc, Product newPro, object random, string namingScriptPath)
+            private static void RenameParentAndChildren(Document newDoc, Product newPro, object random, string namingScriptPath)
             {
                 var newParentPN = newPro.Name + "_" + random;
                 Logger.LogInfo("Montaj isimlendirme yapılıyor. Yeni Part Number: " + newParentPN);
