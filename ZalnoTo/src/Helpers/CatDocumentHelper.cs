@@ -1,6 +1,7 @@
 using DataAccessLayer.IO;
 using INFITF;
 using ZalnoTo.Variables;
+using ZalnoTo.Types;
 using KnowledgewareTypeLib;
 using MECMOD;
 using ProductStructureTypeLib;
@@ -236,11 +237,11 @@ namespace ZalnoTo.Helpers
 
             private static bool CheckMaterialFilter(Parameters parameters, OperationType operationType)
             {
-                string cmcdValue = CatiaParameter.GetParameterValue(parameters, "Malzeme_Sinifi");
+                string materialClass = CatiaParameter.GetParameterValue(parameters, "Malzeme_Sinifi");
                 if (operationType == OperationType.CD)
-                    return cmcdValue == "N" || cmcdValue == "G" || cmcdValue == "E" || cmcdValue == "A" || cmcdValue == "P" || cmcdValue == "K" || cmcdValue == "H" || cmcdValue == "X" || cmcdValue == "C" || cmcdValue == "Z";
+                    return materialClass == MaterialTypes._digerleri || materialClass == MaterialTypes._dokum || materialClass == MaterialTypes._elektrik || materialClass == MaterialTypes._gazli_yay || materialClass == MaterialTypes._hadde_grubu || materialClass == MaterialTypes._kam || materialClass == MaterialTypes._pnomatik || materialClass == MaterialTypes._siparis_yok || materialClass == MaterialTypes._stoper || materialClass == MaterialTypes._zimba;
                 else if (operationType == OperationType.CM)
-                    return cmcdValue == "G" || CatiaParameter.GetParameterValue(parameters, "cmcm") == "EVET";
+                    return materialClass == MaterialTypes._dokum || CatiaParameter.GetParameterValue(parameters, "cmcm") == "EVET";
                 return false;
             }
 
