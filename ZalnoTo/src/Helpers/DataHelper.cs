@@ -24,12 +24,12 @@ namespace ZalnoTo.Helpers
         {
             Utilities.Logger.LogInfo("İsimlendirme macrosu işleniyor");
 
-            string scriptFolder = AssemblyOperations.GetAssemblySourceFile(assembly, ".CatScript");
-            string scriptPath = Path.Combine(AssemblyOperations.GetModuleAppDataFolder(assembly), Path.GetFileName(scriptFolder));
+            string sourceScriptPath = AssemblyOperations.GetAssemblySourceFile(assembly, ".CatScript");
+            string scriptPath = Path.Combine(AssemblyOperations.GetModuleAppDataFolder(assembly), Path.GetFileName(sourceScriptPath));
 
             try
             {
-                File.Copy(scriptFolder, scriptPath, true);
+                File.Copy(sourceScriptPath, scriptPath, true);
                 Utilities.Logger.LogInfo("İsimlendirme makrosu başarıyla kopyalandı");
                 return scriptPath;
             }
@@ -73,15 +73,15 @@ namespace ZalnoTo.Helpers
             {
                 Utilities.Logger.LogInfo("Şablon dosyadan sütun bilgileri alınıyor");
 
-                string destinationExcelPath = AssemblyOperations.GetAssemblySourceFile(assembly, ".XLS");
-                if (string.IsNullOrEmpty(destinationExcelPath) || !System.IO.File.Exists(destinationExcelPath))
+                string templatePath = AssemblyOperations.GetAssemblySourceFile(assembly, ".XLS");
+                if (string.IsNullOrEmpty(templatePath) || !System.IO.File.Exists(templatePath))
                 {
                     Utilities.Logger.LogWarning("Şablon dosya sistemde bulunamadı.");
                     return null;
                 }
 
                 var netOfficeOperations = new NetOfficeOperations();
-                if (netOfficeOperations.CreateInstance(destinationExcelPath)._return == ReturnDataType.error)
+                if (netOfficeOperations.CreateInstance(templatePath)._return == ReturnDataType.error)
                 {
                     Utilities.Logger.LogWarning("Şablon dosya okunurken bir hata oluştu");
                     return null;
