@@ -21,10 +21,10 @@ namespace ZalnoTo.Helpers
             try
             {
                 string selectedExtention = System.IO.Path.GetExtension(selectedPath);
-                var destinationExcelPath = AssemblyOperations.GetAssemblySourceFile(assembly, $"{selectedExtention}");
-                if (File.Exists(destinationExcelPath))
+                var templatePath = AssemblyOperations.GetAssemblySourceFile(assembly, selectedExtention);
+                if (File.Exists(templatePath))
                 {
-                    File.Copy(destinationExcelPath, selectedPath, true);
+                    File.Copy(templatePath, selectedPath, true);
                     Utilities.Logger.LogInfo("Şablon dosya başarılı bir şekilde kopyalandı");
                     return true;
                 }
@@ -145,7 +145,7 @@ namespace ZalnoTo.Helpers
 
                 for (int j = 0; j < dtPartsData.Rows.Count; j++)
                 {
-                    ((object[,])targetType._dataArray)[j, 0] = dtPartsData.Rows[j][mapping.Key];
+                    targetType._dataArray[j, 0] = dtPartsData.Rows[j][mapping.Key];
                 }
 
                 cellTypes.Add(targetType);
