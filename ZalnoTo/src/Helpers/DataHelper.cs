@@ -56,9 +56,9 @@ namespace ZalnoTo.Helpers
             return string.Empty;
         }
 
-        public static DataTable GetPartRevisionInfo(string parcaAdi)
+        public static DataTable GetPartRevisionInfo(string standard)
         {
-            var partName = GetPartName(parcaAdi, "Part");
+            var partName = GetPartName(standard, "Part");
 
             return Generic._dbSqlite.GetTable("STANDARDGROUPS", new string[] { "Revizyon_Numarasi", "Revizyon_Tarihi" }, new string[] { $" [STANDARD] = '{EscapeSql(partName)}'"}, new string[0]);
         }
