@@ -162,11 +162,11 @@ namespace ZalnoTo.Helpers
 
         public static string GetProductIdentifier(Product product)
         {
-            var elParcaAdi = CatiaParameter.GetParameterValue(product, "ProductAdi");
-            var elParcaNo = CatiaParameter.GetParameterValue(product, "ProductNo");
-            var elRevizyonNo = CatiaParameter.GetParameterValue(product, "ProductTipNo");
+            var productName = CatiaParameter.GetParameterValue(product, "ProductAdi");
+            var productNo = CatiaParameter.GetParameterValue(product, "ProductNo");
+            var productTypeNo = CatiaParameter.GetParameterValue(product, "ProductTipNo");
 
-            return $"{elParcaNo}_{elRevizyonNo}_{elParcaAdi}";
+            return $"{productNo}_{productTypeNo}_{productName}";
         }
     }
 }
