@@ -1,6 +1,7 @@
 using DataAccessLayer.IO;
 using INFITF;
 using ZalnoTo.Variables;
+using ZalnoTo.Types;
 using KnowledgewareTypeLib;
 using MECMOD;
 using ProductStructureTypeLib;
@@ -180,13 +181,13 @@ namespace ZalnoTo.Helpers
             {
                 foreach (Product subProduct in parentProduct.Products)
                 {
-                    string pn = subProduct.Name;
-                    Logger.LogInfo(pn + " kontrol ediliyor");
+                    string instanceName = subProduct.Name;
+                    Logger.LogInfo(instanceName + " kontrol ediliyor");
                     string problem = String.Empty;
                     List<ParameterType> parameterValues = new List<ParameterType>();
                     if (!IsPassedFilter(subProduct, isRequiredCheckOnly, ref parameterValues, ref problem))
                     {
-                        Logger.LogInfo(pn + " filtrelere uygun olmadığı için geçiliyor");
+                        Logger.LogInfo(instanceName + " filtrelere uygun olmadığı için geçiliyor");
                         continue;
                     }
                     if (subProduct.Products.Count > 0) GetPartsInProduct(subProduct, operationType, isRequiredCheckOnly);
@@ -198,12 +199,12 @@ namespace ZalnoTo.Helpers
                             Parameters subPars = CatiaParameter.GetParametersObject(subProduct);
                             if (CheckMaterialFilter(subPars, operationType))
                             {
-                                Logger.LogInfo(pn + " listeye ekleniyor");
+                                Logger.LogInfo(instanceName + " listeye ekleniyor");
                                 AssignRowValues(subPars, parameterValues, parcaNo);
                                 _partIndices.Add(parcaNo, _dtCatiaData.Rows.Count - 1);
                             }
                             else
-                                Logger.LogInfo(pn + " malzeme sınıfları uygun olmadığı için geçiliyor");
+                                Logger.LogInfo(instanceName + " malzeme sınıfları uygun olmadığı için geçiliyor");
                         }
 
                     }
@@ -236,11 +237,11 @@ namespace ZalnoTo.Helpers
 
             private static bool CheckMaterialFilter(Parameters parameters, OperationType operationType)
             {
-                string cmcdValue = CatiaParameter.GetParameterValue(parameters, "Malzeme_Sinifi");
+                string materialClass = CatiaParameter.GetParameterValue(parameters, "Malzeme_Sinifi");
                 if (operationType == OperationType.CD)
-                    return cmcdValue == "N" || cmcdValue == "G" || cmcdValue == "E" || cmcdValue == "A" || cmcdValue == "P" || cmcdValue == "K" || cmcdValue == "H" || cmcdValue == "X" || cmcdValue == "C" || cmcdValue == "Z";
+                    return materialClass == MaterialTypes._digerleri || materialClass == MaterialTypes._dokum || materialClass == MaterialTypes._elektrik || materialClass == MaterialTypes._gazli_yay || materialClass == MaterialTypes._hadde_grubu || materialClass == MaterialTypes._kam || materialClass == MaterialTypes._pnomatik || materialClass == MaterialTypes._siparis_yok || materialClass == MaterialTypes._stoper || materialClass == MaterialTypes._zimba;
                 else if (operationType == OperationType.CM)
-                    return cmcdValue == "G" || CatiaParameter.GetParameterValue(parameters, "cmcm") == "EVET";
+                    return materialClass == MaterialTypes._dokum || CatiaParameter.GetParameterValue(parameters, "cmcm") == "EVET";
                 return false;
             }
 
@@ -275,8 +276,8 @@ namespace ZalnoTo.Helpers
             {
                 string partName = DataHelper.GetPartName(selectedPart);
 
-                string csvFilePath = string.Empty;
-                if (!DataExists(partName, assemblySourcePath, ref csvFilePath)) return string.Empty;
+                string partFilePath = string.Empty;
+                if (!DataExists(partName, assemblySourcePath, ref partFilePath)) return string.Empty;
 
                 string destinationFolder = Path.Combine(new string[] { appDataFolderPath, _partsDataFolderName });
                 if (Directory.Exists(destinationFolder))
@@ -303,8 +304,8 @@ namespace ZalnoTo.Helpers
 
                 try
                 {
-                    string destinationFile = Path.Combine(new string[] { destinationFolder, Path.GetFileName(csvFilePath) });
-                    File.Copy(csvFilePath, destinationFile);
+                    string destinationFile = Path.Combine(new string[] { destinationFolder, Path.GetFileName(partFilePath) });
+                    File.Copy(partFilePath, destinationFile);
                     return destinationFile;
                 }
                 catch (Exception ex)
@@ -341,13 +342,13 @@ namespace ZalnoTo.Helpers
                     return false;
                 }
 
-                string folderpath2 = Path.GetDirectoryName(parentProDoc.FullName);
+                string folderPath = Path.GetDirectoryName(parentProDoc.FullName);
                 string name = partDoc.Part.Name;
                 string extension = Path.GetExtension(partDoc.FullName);
-                string path2 = Path.Combine(folderpath2, name + extension);
+                string partPath = Path.Combine(folderPath, name + extension);
                 try
                 {
-                    partDoc.SaveAs(path2);
+                    partDoc.SaveAs(partPath);
                 }
                 catch (Exception ex)
                 {
@@ -451,8 +452,8 @@ namespace ZalnoTo.Helpers
             {
                 Logger.LogInfo("Montaj dosyaları kopyalanıyor");
                 string relativePathForSelectedItem = Path.Combine(_productsDataFolder, selectedItem);
-                string csvFilePath = string.Empty;
-                if (!DataExists(relativePathForSelectedItem, sourceFolder, ref csvFilePath)) return string.Empty;
+                string productFilePath = string.Empty;
+                if (!DataExists(relativePathForSelectedItem, sourceFolder, ref productFilePath)) return string.Empty;
 
                 string destinationFolder = Path.Combine(appDataFolder, selectedItem);
                 if (Directory.Exists(destinationFolder))
@@ -467,10 +468,10 @@ namespace ZalnoTo.Helpers
                         return string.Empty;
                     }
                 }
-                if (DirectoryOps.CopyDirectory(Path.GetDirectoryName(csvFilePath), destinationFolder))
+                if (DirectoryOps.CopyDirectory(Path.GetDirectoryName(productFilePath), destinationFolder))
                 {
                     Logger.LogInfo("Montaj dosyaları başarıyla kopyalandı");
-                    return Path.Combine(destinationFolder, Path.GetFileName(csvFilePath));
+                    return Path.Combine(destinationFolder, Path.GetFileName(productFilePath));
                 }
                 Logger.LogWarning("Montaj dosyaları kopyalanırken bir hata oluştu.");
                 return string.Empty;
@@ -509,7 +510,7 @@ namespace ZalnoTo.Helpers
 
                 var random = Numeric.GetRandomNumber(4d);
                 CatiaParameter.AddParameterWithCheck(newPro, "Index", random);
-                RenameParentAndSiblings(newDoc, newPro, random,namingScriptPath);
+                RenameParentAndChildren(newDoc, newPro, random,namingScriptPath);
                 if (!SaveDocument(newDoc, fileSaveFolder)) return null;
                 string newFilePath = newDoc.FullName;
                 newDoc.Close();
@@ -538,7 +539,7 @@ namespace ZalnoTo.Helpers
                 return true;
             }
 
-            private static void RenameParentAndSiblings(Document newDoc, Product newPro, object random, string namingScriptPath)
+            private static void RenameParentAndChildren(Document newDoc, Product newPro, object random, string namingScriptPath)
             {
                 var newParentPN = newPro.Name + "_" + random;
                 Logger.LogInfo("Montaj isimlendirme yapılıyor. Yeni Part Number: " + newParentPN);
