@@ -31,10 +31,10 @@ namespace AKTAP.Windows
         }
 
         private void SetLicenseInfo() {
-            string path = string.Empty;
-            string moduleCode = string.Empty;
-            Helpers.Modules.GetRootInfo(ref path, ref moduleCode);
-            _license = RegistryOps.GetLastRegistryLicense(path);
+            string rootCode = string.Empty;
+            string rootName = string.Empty;
+            Helpers.Modules.GetRootInfo(ref rootCode, ref rootName);
+            _license = RegistryOps.GetLastRegistryLicense(rootCode);
 
             Dictionary<string, string> inputInfo = new Dictionary<string, string>();
             inputInfo.Add("Program", _license.Package.PackageName);
