@@ -50,7 +50,7 @@ namespace AKTAP.Windows
             pnlUserInfo.Controls.Clear();
             foreach (KeyValuePair<string, string> item in inputInfo)
             {
-                AddLabels(pnlUserInfo,top+0,item.Key,item.Value);
+                AddLabels(pnlUserInfo,top,item.Key,item.Value);
                 top += 30;
             }
             // The change-user button is visible only for packages whose IsMultiple flag is set.
@@ -58,19 +58,19 @@ namespace AKTAP.Windows
         }
 
         /// <summary>
-        /// Splits the panel width in half. With the 484-pixel panel, LabelWidth is 242: the caption
+        /// Splits the panel width in half. With the 484-pixel panel, labelWidth is 242: the caption
         /// runs from x=5 to 242 and the bordered value from x=242 to 479, both 237 pixels wide.
         /// </summary>
         private void AddLabels(Panel pnlUserInfo, int top, string text, string value)
         {
-            int LabelWidth = pnlUserInfo.Width / 2;
+            int labelWidth = pnlUserInfo.Width / 2;
             Label lblText = new Label();
             lblText.AutoSize = false;
             lblText.BorderStyle = System.Windows.Forms.BorderStyle.None;
             lblText.Location = new System.Drawing.Point(5, top);
             lblText.Text = text + ":";
             lblText.Height = 25;
-            lblText.Width = LabelWidth - 5;
+            lblText.Width = labelWidth - 5;
             lblText.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             lblText.BackColor = Color.White;
             pnlUserInfo.Controls.Add(lblText);
@@ -78,10 +78,10 @@ namespace AKTAP.Windows
             Label lblValue = new Label();
             lblValue.AutoSize = false;
             lblValue.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            lblValue.Location = new System.Drawing.Point(LabelWidth, top);
+            lblValue.Location = new System.Drawing.Point(labelWidth, top);
             lblValue.Text = value.ToString();
             lblValue.Height = 25;
-            lblValue.Width = LabelWidth - 5;
+            lblValue.Width = labelWidth - 5;
             lblValue.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             lblValue.BackColor = Color.White;
             pnlUserInfo.Controls.Add(lblValue);
