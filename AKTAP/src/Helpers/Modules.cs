@@ -24,15 +24,15 @@ namespace AKTAP.Helpers
         // Yüklenecek kütüphaneleri oluşturur ve modülleri yükler
         internal static int LoadModules()
         {
-            List<ILibrary> Libraries = CreateModuleLibraries();
+            List<ILibrary> libraries = CreateModuleLibraries();
             // The sort makes a new list, so Variables._libraries keeps file order while menu items
             // are added in ModuleID order.
-            Libraries = Libraries.OrderBy(item => item.GetLicenseInformation().ModuleID).ToList<ILibrary>();
-            Utilities.Logger.LogInfo(Libraries.Count + " adet kütüphane bulundu.");
+            libraries = libraries.OrderBy(item => item.GetLicenseInformation().ModuleID).ToList<ILibrary>();
+            Utilities.Logger.LogInfo(libraries.Count + " adet kütüphane bulundu.");
             SetMenuVisibilities();
             // The counter only numbers the log lines, for example "3/5".
             int libCount = 1;
-            foreach (var library in Libraries)
+            foreach (var library in libraries)
             {
                 var libInfo = library.GetLicenseInformation();
 
@@ -44,13 +44,13 @@ namespace AKTAP.Helpers
                 {
                     UpdateMenuStrip(libInfo);
                 }
-                Utilities.Logger.LogInfo("Kütüphane eklendi: " + libInfo.ModuleName +", "+libCount++ +"/"+ Libraries.Count +". ");
+                Utilities.Logger.LogInfo("Kütüphane eklendi: " + libInfo.ModuleName +", "+libCount++ +"/"+ libraries.Count +". ");
             }
 
             if (Variables._mainAppForm.tvApplication.Nodes.Count > 0)
                 Variables._mainAppForm.tvApplication.ExpandAll();
 
-            return Libraries.Count;
+            return libraries.Count;
         }
 
         /// <summary>
@@ -88,20 +88,20 @@ namespace AKTAP.Helpers
         private static List<ILibrary> CreateModuleLibraries()
         {
             var result = new List<ILibrary>();
-            string[] Files = Directory.GetFiles(Application.StartupPath, "*.dll");
-            Array.Sort(Files);
-            foreach (var file in Files)
+            string[] files = Directory.GetFiles(Application.StartupPath, "*.dll");
+            Array.Sort(files);
+            foreach (var file in files)
             {
-                Assembly DLL;
+                Assembly assembly;
                 try
                 {
-                    DLL = Assembly.LoadFrom(file);
+                    assembly = Assembly.LoadFrom(file);
                 }
                 catch (BadImageFormatException)
                 {
                     continue;
                 }
-                var types = GetTypesSafely(DLL);
+                var types = GetTypesSafely(assembly);
                 foreach (var type in types)
                 {
                     var obj = Activator.CreateInstance(type) as ILibrary;
@@ -187,25 +187,25 @@ namespace AKTAP.Helpers
         private static TreeNode UpdateTreeView(AktapLicenseManager.Types.Module moduleInfo)
         {
             var nodes = Variables._mainAppForm.tvApplication.Nodes;
-            TreeNode imNode = new TreeNode();
-            imNode.Name = moduleInfo.ModuleCode;
-            imNode.Text = moduleInfo.ModuleName;
+            TreeNode node = new TreeNode();
+            node.Name = moduleInfo.ModuleCode;
+            node.Text = moduleInfo.ModuleName;
             if (moduleInfo.MasterModule == null)
             {
-                nodes.Add(imNode);
-                return imNode;
+                nodes.Add(node);
+                return node;
             }
-            TreeNode imMasterNode = nodes.Find(moduleInfo.MasterModule.ModuleCode, true).FirstOrDefault();
-            if (imMasterNode == null)
+            TreeNode masterNode = nodes.Find(moduleInfo.MasterModule.ModuleCode, true).FirstOrDefault();
+            if (masterNode == null)
             {
-                imMasterNode = UpdateTreeView(moduleInfo.MasterModule);
-                imMasterNode.Nodes.Add(imNode);
-                return imNode;
+                masterNode = UpdateTreeView(moduleInfo.MasterModule);
+                masterNode.Nodes.Add(node);
+                return node;
             }
             else
             {
-                imMasterNode.Nodes.Add(imNode);
-                return imNode;
+                masterNode.Nodes.Add(node);
+                return node;
             }
         }
 
@@ -215,29 +215,29 @@ namespace AKTAP.Helpers
         /// </summary>
         private static ToolStripMenuItem UpdateMenuStrip(AktapLicenseManager.Types.Module moduleInfo)
         {
-            ToolStripMenuItem imNode = new ToolStripMenuItem();
-            imNode.Name = moduleInfo.ModuleCode;
-            imNode.Text = moduleInfo.ModuleName;
+            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+            menuItem.Name = moduleInfo.ModuleCode;
+            menuItem.Text = moduleInfo.ModuleName;
             if (moduleInfo.MasterModule == null)
             {
-                Variables._mainAppForm.mspMenu.Items.Add(imNode);
-                imNode.Click += moduleNode_Click;
-                return imNode;
+                Variables._mainAppForm.mspMenu.Items.Add(menuItem);
+                menuItem.Click += moduleNode_Click;
+                return menuItem;
             }
-            ToolStripMenuItem imMasterNode = FindMenuItem(Variables._mainAppForm.mspMenu.Items, moduleInfo.MasterModule.ModuleCode);
+            ToolStripMenuItem masterItem = FindMenuItem(Variables._mainAppForm.mspMenu.Items, moduleInfo.MasterModule.ModuleCode);
 
-            if (imMasterNode == null)
+            if (masterItem == null)
             {
-                imMasterNode = UpdateMenuStrip(moduleInfo.MasterModule);
-                imMasterNode.DropDownItems.Add(imNode);
-                imNode.Click += moduleNode_Click;
-                return imNode;
+                masterItem = UpdateMenuStrip(moduleInfo.MasterModule);
+                masterItem.DropDownItems.Add(menuItem);
+                menuItem.Click += moduleNode_Click;
+                return menuItem;
             }
             else
             {
-                imMasterNode.DropDownItems.Add(imNode);
-                imNode.Click += moduleNode_Click;
-                return imNode;
+                masterItem.DropDownItems.Add(menuItem);
+                menuItem.Click += moduleNode_Click;
+                return menuItem;
             }
         }
 
