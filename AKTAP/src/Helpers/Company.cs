@@ -215,7 +215,7 @@ namespace AKTAP.Helpers
             {
                 if (row["Key"].ToString() == "IsOnTop")
                 {
-                    Variables.Settings.IsonTop = Convert.ToBoolean(row["Value"].ToString());
+                    Variables.Settings.IsOnTop = Convert.ToBoolean(row["Value"].ToString());
                 }
                 if (row["Key"].ToString() == "FontSize")
                 {
@@ -223,7 +223,7 @@ namespace AKTAP.Helpers
                 }
             }
 
-            Variables._mainAppForm.TopMost = Variables.Settings.IsonTop;
+            Variables._mainAppForm.TopMost = Variables.Settings.IsOnTop;
             // The form font is set before its controls are walked, and SetAllControlsFont then
             // overrides every child.
             Variables._mainAppForm.Font = new Font(Variables._mainAppForm.Font.FontFamily, Variables.Settings.FontSize);

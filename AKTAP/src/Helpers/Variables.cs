@@ -65,7 +65,7 @@ namespace AKTAP.Helpers
         /// </summary>
         internal static class Settings
         {
-            internal static bool IsonTop { get; set; }
+            internal static bool IsOnTop { get; set; }
             internal static int FontSize { get; set; }
         }
 
