@@ -245,16 +245,16 @@ namespace AKTAP.Helpers
         {
             internal static DateTime GetRevisionDate()
             {
-                Assembly m = Assembly.GetExecutingAssembly();
-                object[] aObj = m.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false);
-                if (aObj.Length > 0)
+                Assembly assembly = Assembly.GetExecutingAssembly();
+                object[] attributes = assembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false);
+                if (attributes.Length > 0)
                 {
-                    DateTime aDT = DateTime.Now;
+                    DateTime date = DateTime.Now;
 
-                    if (!DateTime.TryParse((aObj[0] as AssemblyCopyrightAttribute).Copyright, out aDT))
+                    if (!DateTime.TryParse((attributes[0] as AssemblyCopyrightAttribute).Copyright, out date))
                         return DateTime.Now;
                     else
-                        return aDT;
+                        return date;
                 }
                 else return DateTime.Now;
             }
@@ -264,8 +264,8 @@ namespace AKTAP.Helpers
             /// </summary>
             internal static int GetRevision()
             {
-                Assembly m = Assembly.GetExecutingAssembly();
-                return m.GetName().Version.Revision;
+                Assembly assembly = Assembly.GetExecutingAssembly();
+                return assembly.GetName().Version.Revision;
             }
         }
     }
