@@ -15,7 +15,7 @@ namespace AKTAP.Helpers
         // Mevcut verilen package ile güncelleme gerekip gerekmediğini kontrol eder. Eğer aynı makineden güncelleme yapılmışsa false döner.
         internal static bool IsUpdateNeeded(AktapLicenseManager.Types.Version versionInfo)
         {
-            string exeLocation = (versionInfo.Package.PackageCode) + ".exe";
+            string exeLocation = versionInfo.Package.PackageCode + ".exe";
             if (File.Exists(exeLocation) && File.Exists("Guncelle.exe"))
             {
                 string[] macAddresses = Utilities.SystemInfo.GetMacAddresses;
